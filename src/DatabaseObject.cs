@@ -1,0 +1,7 @@
+/// <summary>
+/// Base for data records identified by DataID.
+/// </summary>
+public abstract class DatabaseObject
+{
+    public string DataID;
+}

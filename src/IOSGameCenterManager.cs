@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IOSGameCenterManager : MonoBehaviour {
+    private void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TouchWait : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
