@@ -15,5 +15,5 @@ public class DialogBoxData
     public string character_name { get; set; }
     public string script { get; set; }
     public string imagePath { get; set; }
-    public Position position { get; set; }
+    public DialogPosition position { get; set; }
 }

@@ -13,7 +13,7 @@ public class GameObjectClick : MonoBehaviour
 
     void OnMouseUpAsButton()
     {
-        if(OnClick != null && !EventSystem.current.IsPointerOverGameObject(0) && !Clicked && Singleton<LobbyManager>.Instance.gameState == LobbyManager.GameState.idle)
+        if(OnClick != null && !EventSystem.current.IsPointerOverGameObject(0) && !Clicked && Singleton<LobbyManager>.Instance.gameState == GameState.Playing)
         {
             Clicked = true;
             // Re-enables clicks after 5 seconds whatever the event did.

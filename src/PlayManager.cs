@@ -923,7 +923,7 @@ public class PlayManager : Singleton<PlayManager>
             yield return new WaitForEndOfFrame();
         }
         IsSpecialComboPlaying = false;
-        comboManager.ShowTextByComboCount(comboCount);
+        comboManager.ShowTextByComboCount(comboCount, 1f);
         // The player's attack runs only if at least one merge happened this turn. The coroutine
         // blocks until OnMonsterAttackEnd.
         if (comboCount > 0)
@@ -1107,7 +1107,7 @@ public class PlayManager : Singleton<PlayManager>
     /// </summary>
     private void OnSpecialComboEffectEnd(SpecialCombo combo)
     {
-        if (combo.addType == TargetType.Score)
+        if (combo.addType == ScoreAdditionalType.STATIC_ADD)
             Score += combo.addAmount;
         else
             Score += LastAddedScore * combo.addAmount;

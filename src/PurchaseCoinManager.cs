@@ -71,9 +71,9 @@ public class PurchaseCoinManager : MonoBehaviour
 
         Singleton<ADManager>.Instance.ShowRewardedAds(AdResult);
     }
-    private void AdResult(UnityEngine.Advertisements.ShowResult result)
+    private void AdResult(ShowResult result)
     {
-        if (result == UnityEngine.Advertisements.ShowResult.Finished)
+        if (result == ShowResult.Finished)
         {
             Singleton<PlayManager>.Instance.Coin += AdRewardCoin;
 

@@ -14,7 +14,7 @@ public class TutorialCheckOnEmptyBlockLeft5 : BaseTutorialStartStateChecker
     void OnGenerateBlock(int[] blocks)
     {
         // Generations outside the playing state are ignored but stay subscribed.
-        if (Singleton<PlayManager>.Instance.gameState == PlayManager.GameState.playing)
+        if (Singleton<PlayManager>.Instance.gameState == GameState.Playing)
         {
             if (Singleton<NextCellManager>.Instance.EmptyBlockCount() <= 5)
             {

@@ -1,0 +1,15 @@
+public enum Achievements
+{
+    WELCOME_TO_THE_DUNGEON,
+    DRAGONS_BREATH,
+    BEGINNER,
+    ROOKIE,
+    VERTERAN,
+    EXPERT,
+    ELITE,
+    DUNGEON_MASTER,
+    GOTCHA,
+    PET_COLLECTOR,
+    PET_MANIA,
+    MAX
+}

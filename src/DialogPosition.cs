@@ -1,0 +1,6 @@
+/// <summary>
+/// The value indexes DialogueManager.DialogueBox.
+/// </summary>
+public enum DialogPosition
+{
+}

@@ -1,0 +1,10 @@
+public enum GameState
+{
+    Playing,
+    CellMoving,
+    ItemUsing,
+    AnimationPlaying,
+    GameOver,
+    Paused,
+    Run
+}

@@ -1,0 +1,7 @@
+public enum ItemType
+{
+    None,
+    ItemDestroyer,
+    ItemUpgrader,
+    ItemManaPotion
+}

@@ -1,0 +1,6 @@
+public enum LeaderBoardType
+{
+    NORMAL,
+    HARD,
+    MAX
+}

@@ -1,0 +1,42 @@
+/// <summary>
+/// The value is the pet's PET_ID in petData.
+/// </summary>
+public enum PetType
+{
+    NoviceBoy = 1,
+    NoviceKnight = 2,
+    NoviceArcher = 3,
+    NoviceMagician = 4,
+    NovicePriestess = 5,
+    Thief = 6,
+    VillageLady = 7,
+    ToolShopLady = 8,
+    WeaponShopMaster = 9,
+    PetTrainer = 10,
+    GreenHat = 11,
+    Zealot = 12,
+    HeroKnight = 13,
+    HeroArcher = 14,
+    HeroMagician = 15,
+    HeroPriestess = 16,
+    Zad = 17,
+    Eris = 18,
+    SlimeBaby = 19,
+    FarmHen = 20,
+    FarmMilkCow = 21,
+    RabbitMan = 22,
+    NyaNya = 23,
+    Imp = 24,
+    Goblin = 25,
+    Skeleton = 26,
+    Zombie = 27,
+    Ghoul = 28,
+    Mimic = 29,
+    Succubus = 30,
+    Vampire = 31,
+    Necromancer = 32,
+    Lich = 33,
+    Beholder = 34,
+    Gumiho = 35,
+    BlackDragon = 36
+}

@@ -1,0 +1,41 @@
+/// <summary>
+/// Each value indexes AudioManager.sfx, which MAX sizes.
+/// </summary>
+public enum SFXType
+{
+    NONE,
+    ACTION_ATTACK_1,
+    ACTION_CELL_CLEARED,
+    ACTION_CLICK,
+    ACTION_ERROR,
+    ACTION_RELEASE,
+    ACTION_ROTATE,
+    ACTION_SUMMONING,
+    BOSS_DEFEAT,
+    FANFARE_GOOD,
+    FANFARE_GREAT,
+    FANFARE_WOW,
+    GET_COIN,
+    GET_DIAMOND,
+    ICE_CELL_ACTIVATE,
+    ICE_CELL_BREAK,
+    INTRUDER_ATTACK,
+    ITEM_CHANGER,
+    ITEM_DESTROYER,
+    ITEM_UNDO,
+    ITEM_UPGRADER,
+    MISS,
+    ON_UPGRADE,
+    PLAYER_DEAD,
+    SHIELD_BREAK,
+    SHIELD_CREATE,
+    UI_BUTTON_PRESSED,
+    UI_COIN_COUNT,
+    UI_GAME_RESULT,
+    UI_GAME_START,
+    UI_ON_PURCHASE,
+    USE_COIN,
+    USE_DIAMOND,
+    USE_MANA_POTION,
+    MAX
+}

@@ -1,0 +1,6 @@
+public enum ShopItemType
+{
+    ADReward,
+    DiamondToGold,
+    IAP
+}

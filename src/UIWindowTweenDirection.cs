@@ -1,0 +1,7 @@
+public enum UIWindowTweenDirection
+{
+    Top,
+    Bottom,
+    Left,
+    Right
+}
