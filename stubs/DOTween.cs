@@ -82,6 +82,7 @@ namespace DG.Tweening {
         public Tweener OnComplete(TweenCallback action) { onComplete = action; return this; }
 
         internal bool TargetGone => target == null;
+        internal bool IsPunch => isPunch;
 
         // Start and end are fixed when the tween starts: at once for a From tween (which jumps to its
         // from value), otherwise when its delay is over, so a relative end counts from the value then.
@@ -189,6 +190,14 @@ namespace DG.Tweening {
             if (active.Count == 0 && hooked) { Engine.Tick -= Step; hooked = false; }
         }
 
+        /// <summary>
+        /// A punch swings around the value it starts from; one cut into by another would leave the second
+        /// swinging around an offset value, so a new punch first brings the older ones on the target to rest.
+        /// </summary>
+        internal static void FinishPunches(UnityEngine.Object target) {
+            foreach (var t in active.FindAll(t => !t.done && t.IsPunch && ReferenceEquals(t.target, target))) t.Finish();
+        }
+
         /// <summary>Finishes every tween on the target, and those their OnComplete starts on it in turn.</summary>
         internal static int Complete(UnityEngine.Object target) {
             int count = 0;
@@ -244,6 +253,7 @@ namespace DG.Tweening {
 
         /// <summary>Swings the scale by punch and back to where it was; vibrato is the number of swings.</summary>
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f) {
+            TweenRunner.FinishPunches(target);
             return new Tweener(target, () => target.localScale, v => target.localScale = v, punch, duration, vibrato, elasticity);
         }
 

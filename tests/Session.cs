@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>One run of the game through the host, with saves in its own folder; a second run may share it.</summary>
+public sealed class Session : IDisposable {
+    public readonly string DataPath;
+    readonly StringWriter output = new StringWriter();
+    readonly GameHost host;
+
+    public Session(string dataPath = null) {
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+        PlayerPrefs.Reload();
+        host = new GameHost(output);
+        host.Start();
+    }
+
+    /// <summary>Runs the commands and returns what they printed.</summary>
+    public string Run(params string[] commands) {
+        output.GetStringBuilder().Clear();
+        foreach (var c in commands) host.Run(c);
+        return output.ToString();
+    }
+
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    public void Dispose() => host.Stop();
+}
