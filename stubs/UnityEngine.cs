@@ -74,7 +74,6 @@ namespace UnityEngine {
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => !destroyed && activeSelfValue && (transform.parentValue == null || transform.parentValue.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value) {
             if (activeSelfValue == value || destroyed) return;
@@ -109,23 +108,14 @@ namespace UnityEngine {
             Engine.Walk(this, go => { if (includeInactive || go.activeInHierarchy) list.AddRange(go.GetComponents<T>()); });
             return list.ToArray();
         }
-        public T GetComponentInParent<T>() {
-            for (var t = transform; t != null; t = t.parentValue)
-                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c && c != null) return c;
-            return default;
-        }
 
         public void SendMessage(string method, object value = null) => Engine.Send(this, method, value);
         public void SendMessageUpwards(string method, SendMessageOptions options) => SendMessageUpwards(method);
         public void SendMessageUpwards(string method, object value = null) {
             for (var t = transform; t != null; t = t.parentValue) Engine.Send(t.gameObject, method, value);
         }
-        public void BroadcastMessage(string method, object value = null) => Engine.Walk(this, go => Engine.Send(go, method, value));
 
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && !o.destroyed);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(o => o.tag == tag && o.activeInHierarchy && !o.destroyed).ToArray();
     }
 
     public class Component : Object {
@@ -134,17 +124,14 @@ namespace UnityEngine {
         public GameObject gameObject => gameObjectValue;
         public Transform transform => gameObjectValue.transform;
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.tag == t;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public void SendMessage(string method, object value = null) => gameObject.SendMessage(method, value);
         public void SendMessageUpwards(string method, object value = null) => gameObject.SendMessageUpwards(method, value);
         public void SendMessageUpwards(string method, SendMessageOptions options) => gameObject.SendMessageUpwards(method, options);
-        public void BroadcastMessage(string method, object value = null) => gameObject.BroadcastMessage(method, value);
     }
 
     public class Transform : Component, IEnumerable {
@@ -181,7 +168,6 @@ namespace UnityEngine {
             return new Vector3(s.x != 0 ? q.x / s.x : 0, s.y != 0 ? q.y / s.y : 0, s.z != 0 ? q.z / s.z : 0);
         }
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void Translate(Vector3 v) => position += rotation * v;
         public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void LookAt(Transform target) => LookAt(target.position);
@@ -203,11 +189,8 @@ namespace UnityEngine {
             }
             if (was != gameObject.activeInHierarchy) Engine.ActiveChanged(gameObject, !was);
         }
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
         public void SetSiblingIndex(int i) { if (parentValue == null) return; parentValue.children.Remove(this); parentValue.children.Insert(Mathf.Clamp(i, 0, parentValue.children.Count), this); }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 
         /// <summary>Finds a descendant by name, or by a path of names separated by '/'.</summary>
         public Transform Find(string path) {
@@ -243,11 +226,9 @@ namespace UnityEngine {
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
-        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time, repeat = -1 });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time, repeat = repeatRate });
+        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, due = Time.time + time });
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == (object)this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.target == (object)this && i.method == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -271,26 +252,7 @@ namespace UnityEngine {
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < until;
-    }
-
-    public class ScriptableObject : Object {
-        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
-    }
+    public class ScriptableObject : Object { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute {
@@ -304,8 +266,6 @@ namespace UnityEngine {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 }
 
 namespace UnityEngine {
@@ -331,7 +291,7 @@ namespace UnityEngine {
         static GameObject mouseDownOn;
         static bool building;
 
-        internal class Invocation { public MonoBehaviour target; public string method; public float due, repeat; }
+        internal class Invocation { public MonoBehaviour target; public string method; public float due; }
 
         // ---- the frame ----
 
@@ -344,7 +304,7 @@ namespace UnityEngine {
             foreach (Animator a in FindAll(typeof(Animator))) if (a.enabled) Guard(a.UpdateState);
             foreach (var inv in invokes.Where(i => i.due <= Time.time).ToList()) {
                 if (inv.target.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.target, inv.method, null);
             }
             foreach (var c in coroutines.ToList()) if (!c.done && !(c.waitFor is WaitForEndOfFrame) && Ready(c)) Resume(c);
@@ -362,7 +322,6 @@ namespace UnityEngine {
             switch (c.waitFor) {
                 case Coroutine other: return other.done;
                 case WaitForSeconds _: return Time.time >= c.resumeAt;
-                case IEnumerator custom: return !custom.MoveNext();
                 default: return true;
             }
         }
@@ -484,7 +443,7 @@ namespace UnityEngine {
                     continue;
                 }
                 var y = top.Current;
-                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { c.stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 c.waitFor = y;
                 if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
                 if (y is Coroutine other && other.done) continue;
@@ -668,17 +627,12 @@ namespace UnityEngine {
 namespace UnityEngine {
     public static class Time {
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float timeScale = 1f;
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float dt) {
-            unscaledDeltaTime = dt; unscaledTime += dt;
             deltaTime = dt * timeScale; time += deltaTime; timeSinceLevelLoad += deltaTime;
-            frameCount++;
         }
     }
 
@@ -730,7 +684,6 @@ namespace UnityEngine {
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         /// <summary>Forgets what was read, so the next read comes from the file (a new run of the app).</summary>
         public static void Reload() => values = null;
@@ -801,7 +754,7 @@ namespace UnityEngine {
         public float orthographicSize = 5f;
         public bool orthographic = true;
         public Color backgroundColor;
-        public static Camera main => (Camera)Engine.FindAll(typeof(Camera)).FirstOrDefault(c => ((Camera)c).CompareTag("MainCamera"));
+        public static Camera main => (Camera)Engine.FindAll(typeof(Camera)).FirstOrDefault(c => ((Camera)c).tag == "MainCamera");
         public float depth;
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
         public Vector3 WorldToScreenPoint(Vector3 p) => p;
@@ -832,10 +785,6 @@ namespace UnityEngine {
     public class BoxCollider2D : Collider2D {
         public Vector2 size = Vector2.one;
         internal override bool Holds(Vector2 l) => Math.Abs(l.x) <= size.x / 2 && Math.Abs(l.y) <= size.y / 2;
-    }
-    public class CircleCollider2D : Collider2D {
-        public float radius = 0.5f;
-        internal override bool Holds(Vector2 l) => l.sqrMagnitude <= radius * radius;
     }
     public class Rigidbody2D : Component {
         public Vector2 velocity;
@@ -880,10 +829,6 @@ namespace UnityEngine {
         public float scaleFactor = 1f;
         public int sortingOrder;
         public Camera worldCamera;
-    }
-    public class CanvasGroup : Component {
-        public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public sealed class RectTransform : Transform {
