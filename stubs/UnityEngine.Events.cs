@@ -29,7 +29,6 @@ namespace UnityEngine.Events {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() {
             InvokePersistent(null);
             foreach (var l in listeners.ToList()) Engine.Guard(() => l());
@@ -41,7 +40,6 @@ namespace UnityEngine.Events {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) {
             InvokePersistent(arg0);
             foreach (var l in listeners.ToList()) Engine.Guard(() => l(arg0));

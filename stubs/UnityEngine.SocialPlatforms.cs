@@ -2,7 +2,7 @@
 // UnityEngine.SocialPlatforms (ILocalUser). It is the one sign-in service here (what Play Games
 // sign-in becomes once activated): the local player signs in, answering on the engine's frame
 // (UnityEngine.Engine.Tick) as a sign-in answers later. Scores and achievement progress reported by
-// the signed-in player are recorded (the best of each, readable in StandInSocial) and written as
+// the signed-in player are recorded (the best of each) and written as
 // log lines; the leaderboard and achievement screens show nothing.
 using System;
 using System.Collections.Generic;
@@ -25,10 +25,6 @@ namespace UnityEngine.SocialPlatforms
         internal static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         internal static readonly Dictionary<string, double> progress = new Dictionary<string, double>();
 
-        /// <summary>Best score reported per leaderboard id.</summary>
-        public static IReadOnlyDictionary<string, long> Scores { get { return scores; } }
-        /// <summary>Highest progress (percent; 100 unlocks) reported per achievement id.</summary>
-        public static IReadOnlyDictionary<string, double> Achievements { get { return progress; } }
 
         internal static void NextFrame(Action action)
         {

@@ -83,7 +83,6 @@ namespace UnityEngine.UI {
     public class GridLayoutGroup : LayoutGroup {
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
-        public int constraintCount = 2;
     }
     public class VerticalLayoutGroup : LayoutGroup {
         public float spacing;
