@@ -382,9 +382,22 @@ namespace UnityEngine {
 
         internal static void ComponentAdded(Component c) {
             if (c is MonoBehaviour b) {
+                Serialize(b);
                 behaviours.Add(b);
                 if (c.gameObject.activeInHierarchy && !building) Activate(b);
             }
+        }
+
+        /// <summary>As Unity's serializer does, a serialized UnityEvent, array or list is never left null.</summary>
+        static void Serialize(MonoBehaviour b) {
+            for (var t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(b) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft.IsArray) f.SetValue(b, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract))
+                        f.SetValue(b, Activator.CreateInstance(ft));
+                }
         }
 
         static void Activate(MonoBehaviour b) {
