@@ -12,6 +12,7 @@ using UnityEngine.UI;
 public static partial class Scenes {
     static readonly Dictionary<string, Action> builders = new Dictionary<string, Action> {
         ["Title"] = Title,
+        ["Lobby"] = Lobby,
     };
 
     public static bool Build(string name) {

@@ -188,9 +188,9 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
         int current_degree = 0;
         Stack<string> scriptQueue = new Stack<string>();
 
-        // tap stays true while a pass found any tag. The loop also keeps going until 100 passes
-        // have run, even after the text has no tags left.
-        while (tap || (current_degree < degree))
+        // tap stays true while a pass found any tag. The loop ends after a pass that finds none, or
+        // after 100 passes.
+        while (tap && (current_degree < degree))
         {
             tap = false;
             if (text.Contains("[clear]"))

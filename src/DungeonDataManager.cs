@@ -93,11 +93,13 @@ public class DungeonDataManager : Singleton<DungeonDataManager>
     {
         LastBuildingID = id;
         
-        // Without an event id, OnEndEvent never runs, so OnBuildComplete does not fire for that
-        // building.
         if (EventID != string.Empty)
         {
             Singleton<GameEventManager>.Instance.PlayDialogEvent(EventID, OnEndEvent);    
+        }
+        else
+        {
+            OnEndEvent();
         }
         
         // 난이도가 상승합니다.

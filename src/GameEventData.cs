@@ -61,6 +61,17 @@ public class GameEventData : MonoBehaviour
             }
         }
 
+        if (IsTriggerByParameter)
+        {
+            for (int i = 0; i < RequireParameter.Length; i++)
+            {
+                if (!Singleton<GameEventManager>.Instance.Parameter.Contains(RequireParameter[i]))
+                {
+                    return false;
+                }
+            }
+        }
+
         return true;
     }
 

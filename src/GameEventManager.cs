@@ -23,7 +23,7 @@ public class GameEventManager : Singleton<GameEventManager>
 
     public List<GameEventData> eventDataList = new List<GameEventData>();
 
-    private List<string> Parameter = new List<string>();
+    public List<string> Parameter = new List<string>();
 
     private List<GameObject> HandledObjects = new List<GameObject>();
 

@@ -19,6 +19,7 @@ public class GameStartEventProgressor : BaseTutorialActionBehaviour
     {
         if(IsRunning)
         {
+            IsRunning = false;
             Complete();
         }
         

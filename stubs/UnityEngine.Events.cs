@@ -18,6 +18,14 @@ namespace UnityEngine.Events {
 
         public int GetPersistentEventCount() => persistentCalls.Count;
 
+        /// <summary>A copy for an instantiated clone: the persistent listeners, their targets mapped as the clone's
+        /// references are (listeners added in code are not serialized, so they are not copied).</summary>
+        internal UnityEventBase CloneFor(Func<Object, Object> map) {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (var p in persistentCalls) copy.persistentCalls.Add(new PersistentCall { target = map(p.target), methodName = p.methodName, argument = p.argument });
+            return copy;
+        }
+
         protected void InvokePersistent(object eventValue) {
             foreach (var p in persistentCalls.ToList())
                 if (p.target) Engine.Call(p.target, p.methodName, p.argument ?? eventValue);

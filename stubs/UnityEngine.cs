@@ -532,6 +532,7 @@ namespace UnityEngine {
                     if (engineFields.Contains(f.Name) && t.Assembly == typeof(Object).Assembly) continue;
                     var v = f.GetValue(c);
                     if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
+                    else if (v is Events.UnityEventBase ev && !f.IsInitOnly) f.SetValue(c, ev.CloneFor(x => x != null && map.TryGetValue(x, out var n) ? n : x));
                     else if (v is Array a && !f.IsInitOnly) {
                         var copy = (Array)a.Clone();
                         for (int i = 0; i < copy.Length; i++) if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var n)) copy.SetValue(n, i);

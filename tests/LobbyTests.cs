@@ -1,0 +1,224 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Ways into the Lobby, as a player goes: Title, two taps; the story's bubbles tapped through.</summary>
+public static class Lobby {
+    /// <summary>Title → Lobby; setup runs on the save before the Lobby loads (a later point of play).</summary>
+    public static Session Enter(Session s = null, Action<GameParameter> setup = null) {
+        s ??= new Session();
+        s.Run("wait 2.2", "tap 0 0");
+        setup?.Invoke(GameParameter.Instance);
+        s.Run("tap 0 0", "wait 2.1");
+        return s;
+    }
+
+    /// <summary>A save past the Lobby's story: the Entrance built, the starting partner chosen.</summary>
+    public static void PastStory(GameParameter p) {
+        p.scenarioData.progress_number = 2;
+        p.playerData.BuildData |= 1;
+        p.playerData.SetPetUsable(18);
+        p.playerData.SelectedPetID = 19;
+        p.lastOpenDate = DateTime.Now.ToBinary();
+    }
+
+    /// <summary>Taps through the dialogue on screen, closing the new-pet panel where it comes up.</summary>
+    public static void TalkThrough(Session s) {
+        for (int i = 0; i < 60 && GameObject.Find("DialogueBox") != null; i++) {
+            if (!PetAcquisitionPanel.Instance.pair.IsClosed()) s.Run("tap PetAcquisitionPanel/Canvas/Dialog/CloseButton");
+            s.Run("wait 4", "tap DialogueBox");
+        }
+    }
+
+    public static DungeonCell Room(int id) => GameObject.Find("Room" + id).GetComponent<DungeonCell>();
+
+    /// <summary>Builds a room from the build list and waits out its construction.</summary>
+    public static string Build(Session s, int id) => s.Run("tap BuildListButton", "press BuildingItem" + id + ".OnPurchaseClick", "wait 9.6", "show");
+}
+
+public class LobbyTests {
+    [Fact]
+    public void TheLobbyLoadsTheGameDataInEachLanguage() {
+        using var s = Lobby.Enter();
+        Assert.Contains("Build the Entrance first.", TextDataManager.Instance.GetText("ui_text_locked"));
+        GameData.SetLanguage(SystemLanguage.Korean);
+        Assert.Matches("[가-힣]", TextDataManager.Instance.GetText("UI_TEXT_LOCKED"));
+        GameData.SetLanguage(SystemLanguage.ChineseSimplified);
+        Assert.Matches("[\u4e00-\u9fff]", TextDataManager.Instance.GetText("UI_TEXT_LOCKED"));
+        PetDataManager.Instance.Reload();
+        var hardModePet = PetDataManager.Instance.GetPetData(40);
+        Assert.False(hardModePet.IsUsable);
+        Assert.Matches("[\u4e00-\u9fff]", hardModePet.petName);
+        GameData.SetLanguage(SystemLanguage.English);
+        var entrance = DialogueTextDataManager.Instance.GetEventData("EVENT_BUILD_0").ContentData;
+        Assert.StartsWith("[getpet]19;[setpet]19;", entrance[0].ContentText[0]);
+        Assert.StartsWith("[addparam]entrance_built;", entrance[^1].ContentText[0]);
+    }
+
+    [Fact]
+    public void AFirstLobbyShowsTheStartingAssetsAndAnEmptyDungeon() {
+        using var s = Lobby.Enter();
+        var screen = s.Run("show");
+        Assert.Contains("scene: Lobby", screen);
+        Assert.Contains("MainScreen/Canvas/CoinText: 5,000", screen);
+        Assert.Contains("MainScreen/Canvas/DiaText: 50", screen);
+        Assert.Contains("MainScreen/Canvas/HighScoreText: 0", screen);
+        for (int id = 0; id < 10; id++) Assert.False(Lobby.Room(id).BuildCheck);
+        Assert.False(LobbyManager.Instance.PetAnimator.gameObject.activeSelf);
+        Assert.False(LobbyManager.Instance.HardModePortal.activeSelf);
+    }
+
+    [Fact]
+    public void TheFirstVisitPlaysTheStoryThenGuidesToTheEntranceWithTheButtonsLocked() {
+        using var s = Lobby.Enter();
+        var dialogue = DialogueManager.Instance;
+        Assert.True(dialogue.IsDialogActivate);
+        Assert.Contains("NameText: Butler Morten", s.Run("show"));
+        s.Run("tap DialogueBox");                                  // types the line out
+        Assert.Contains("DialogText: Welcome, new Master, to your very own dungeon.", s.Run("show"));
+        s.Run("tap DialogueBox");                                  // moves on
+        Assert.Equal(1, dialogue.currentLineIndex);
+        Lobby.TalkThrough(s);
+        Assert.False(dialogue.IsDialogActivate);
+        Assert.True(GameObject.Find("BuildListButton").transform.Find("GuideBox").gameObject.activeSelf);
+        Assert.Null(GameObject.Find("NormalStartButton"));
+        Assert.True(GameObject.Find("PetButton").transform.Find("LockImage").gameObject.activeSelf);
+        Assert.Contains("PopupText: Build the Entrance first.", s.Run("tap ShopButton", "show"));
+        s.Run("tap PetButton");
+        Assert.True(PetManagePanel.Instance.pair.IsClosed());
+    }
+
+    [Fact]
+    public void BuildingTheEntranceEndsTheGuideBringsThePartnerAndIsKept() {
+        string path;
+        using (var s = Lobby.Enter()) {
+            path = s.DataPath;
+            Lobby.TalkThrough(s);
+            s.Run("tap BuildListButton", "key escape");
+            Assert.True(BuildingPanel.Instance.pair.IsClosed());
+            s.Run("tap BuildListButton");
+            Assert.Contains("BuildingItem0/TitleText: Entrance", s.Run("show"));
+            Assert.Contains("BuildingItem1/RequireBuilding/RequireBuildingTitleText: Requires : Entrance", s.Run("show"));
+            Assert.False(GameObject.Find("BuildingItem1").GetComponent<BuildingItem>().PurchaseButton.interactable);
+            s.Run("press BuildingItem1.OnPurchaseClick");          // without the Entrance: nothing
+            Assert.Equal(5000, (int)GameParameter.Instance.playerData.Coin);
+            s.Run("press BuildingItem0.OnPurchaseClick", "wait 1");
+            Assert.Equal(GameState.AnimationPlaying, LobbyManager.Instance.gameState);
+            Assert.Contains("CoinText: 4,000", s.Run("show"));
+            Assert.Equal(1, (int)GameParameter.Instance.playerData.BuildData);
+            s.Run("wait 8.6");
+            Assert.True(Lobby.Room(0).BulidingCell.activeSelf);
+            Assert.Contains("PetNameText: Slime Baby", s.Run("show"));
+            Lobby.TalkThrough(s);
+            Assert.Equal(19, (int)GameParameter.Instance.playerData.SelectedPetID);
+            Assert.True(LobbyManager.Instance.PetAnimator.gameObject.activeSelf);
+            Assert.Equal("Pet_19", LobbyManager.Instance.PetAnimator.runtimeAnimatorController.name);
+            Assert.NotNull(GameObject.Find("NormalStartButton"));
+            Assert.False(GameObject.Find("PetButton").transform.Find("LockImage").gameObject.activeSelf);
+            Assert.Contains("PetManagePanel/Canvas/Dialog/CurrentPetNameText: Slime Baby", s.Run("tap AttendanceCheckPanel/Canvas/Dialog/CloseButton", "tap PetButton", "show"));
+            Assert.Equal(2, GameParameter.Instance.scenarioData.progress_number);
+        }
+        using (var again = Lobby.Enter(new Session(path))) {
+            Assert.True(Lobby.Room(0).BuildCheck);
+            Assert.False(DialogueManager.Instance.IsDialogActivate);
+            Assert.NotNull(GameObject.Find("NormalStartButton"));
+            Assert.True(AttendanceCheckPanel(again).IsClosed(), "attendance opens once a day");
+        }
+    }
+
+    static UI_CanvasCameraPair AttendanceCheckPanel(Session s) => UnityEngine.Object.FindObjectOfType<AttendanceCheckPanel>().GetComponent<UI_CanvasCameraPair>();
+
+    [Fact]
+    public void ABuiltRoomShowsItsExplanationAndReplaysItsStory() {
+        using var s = Lobby.Enter(setup: Lobby.PastStory);
+        Lobby.Build(s, 1);
+        Assert.True(DialogueManager.Instance.IsDialogActivate);
+        Assert.Equal("event_build_1", DialogueTextDataManager.Instance.GetEventData("EVENT_BUILD_1").EventID);
+        Lobby.TalkThrough(s);
+        var screen = s.Run("wait 5", "tap Room1", "show");
+        Assert.Contains("ExplainPanel/Canvas/Dialog/ExplainText: Combos (Good, Great, Wow) give more bonus coins.", screen);
+        s.Run("tap ReplayButton", "wait 4");
+        Assert.True(DialogueManager.Instance.IsDialogActivate);
+        Lobby.TalkThrough(s);
+        s.Run("tap ExplainPanel/Canvas/Dialog/CloseButton", "wait 5");
+        LobbyManager.Instance.gameState = GameState.AnimationPlaying;
+        Assert.DoesNotContain("ExplainText", s.Run("tap Room1", "show"));
+    }
+
+    [Fact]
+    public void AttendanceStampsEachDayOnceAndStartsOverAfterTheSeventh() {
+        string path;
+        using (var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.lastOpenDate = DateTime.Now.AddDays(-1).ToBinary(); p.AttendanceProccessDay = 2; })) {
+            path = s.DataPath;
+            Assert.False(AttendanceCheckPanel(s).IsClosed());
+            s.Run("wait 2.1");
+            var items = UnityEngine.Object.FindObjectOfType<AttendanceCheckPanel>().rewardItems.transform;
+            Assert.True(items.GetChild(1).Find("Stamp").gameObject.activeSelf);
+            Assert.True(items.GetChild(2).Find("Stamp").gameObject.activeSelf);
+            Assert.False(items.GetChild(3).Find("Stamp").gameObject.activeSelf);
+            Assert.Equal(55, (int)GameParameter.Instance.playerData.Diamond);
+        }
+        using (var s = Lobby.Enter(new Session(path))) {
+            Assert.True(AttendanceCheckPanel(s).IsClosed());
+            Assert.Equal(3, (int)GameParameter.Instance.AttendanceProccessDay);
+        }
+        using (var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.lastOpenDate = 0; p.AttendanceProccessDay = 7; })) {
+            Assert.Equal(1, (int)GameParameter.Instance.AttendanceProccessDay);
+            Assert.Equal(5500, (int)GameParameter.Instance.playerData.Coin);
+        }
+    }
+
+    [Fact]
+    public void TheDarkPortalOpensHardModeAndTheStartButtonsLoadTheGame() {
+        using (var s = Lobby.Enter(setup: Lobby.PastStory)) {
+            Assert.Contains("no active button wired to LobbyManager.HardModeGameStart", s.Run("press LobbyManager.HardModeGameStart"));
+            GameParameter.Instance.playerData.BuildData |= 0b110;
+            GameParameter.Instance.playerData.Coin = 20000;
+            Lobby.Build(s, 4);
+            Lobby.TalkThrough(s);
+            Assert.True(LobbyManager.Instance.HardModePortal.activeSelf);
+            Assert.Contains("ExplainPanel/Canvas/Dialog/TextWithImagePanel/ImageText: ", s.Run("tap HardModeIcon", "show"));
+            s.Run("press LobbyManager.HardModeGameStart", "wait 0.1");
+            Assert.True(GameParameter.Instance.HardModeStarted);
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        }
+        using (var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.HardModeStarted = true; })) {
+            s.Run("press LobbyManager.GameStart", "wait 0.1");
+            Assert.False(GameParameter.Instance.HardModeStarted);
+            Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        }
+    }
+
+    [Fact]
+    public void ARoomWithoutAStoryStillEndsItsBuildAndTheBossRoomGrantsItsPet() {
+        using var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.playerData.BuildData = 0b111111111; p.playerData.Coin = 100000; p.playerData.Diamond = 200; });
+        GameParameter.Instance.playerData.BuildData &= ~(1 << 3);
+        GameParameter.Instance.lastOpenDate = 0;
+        Lobby.Build(s, 3);                                     // the Gem Mine has no story
+        Assert.False(AttendanceCheckPanel(s).IsClosed());
+        s.Run("tap AttendanceCheckPanel/Canvas/Dialog/CloseButton", "tap BuildListButton");
+        Assert.False(GameObject.Find("BuildingItem9").GetComponent<BuildingItem>().PurchaseButton.interactable);
+        for (int pet = 19; pet <= 36; pet++) GameParameter.Instance.playerData.SetPetUsable(pet - 1);
+        s.Run("key escape", "tap BuildListButton");
+        Lobby.Build(s, 9);
+        Lobby.TalkThrough(s);
+        Assert.True(GameParameter.Instance.playerData.IsOwnPet(38));
+        Assert.Contains("PetNameText: Abyss Guardian", s.Run("show"));
+    }
+
+    [Fact]
+    public void StoryEventsWaitForTheirParameterAndAnUnclosedTagEnds() {
+        using var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.scenarioData.progress_number = 1; });
+        Assert.Null(GameObject.Find("FirstStartEvent"));
+        DialogueManager.Instance.RunScriptCode("[addparam]entrance_built");
+        s.Run("wait 0.1");
+        Assert.NotNull(GameObject.Find("FirstStartEvent"));
+        Assert.Equal(2, GameParameter.Instance.scenarioData.progress_number);
+        var progressor = UnityEngine.Object.FindObjectOfType<GameStartEventProgressor>();
+        progressor.OnClick();                                  // the start button ends the step
+        GameParameter.Instance.scenarioData.progress_number = 1;
+        progressor.OnClick();                                  // a later click ends nothing again
+        Assert.Equal(2, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0));
+    }
+}
