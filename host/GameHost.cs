@@ -139,12 +139,19 @@ public class GameHost {
         Frames(1);
     }
 
-    /// <summary>The scene's name and every active text on screen, by object path.</summary>
+    static readonly HashSet<Image> gauges = new HashSet<Image>();
+
+    /// <summary>Marks a filled image that shows a value with no text beside it (a gauge); show prints its fill.</summary>
+    public static void Gauge(Image image) { gauges.RemoveWhere(g => !g); gauges.Add(image); }
+
+    /// <summary>The scene's name and every active text and gauge on screen, by object path.</summary>
     void Show() {
         output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         foreach (var go in Engine.ActiveObjects())
             foreach (var g in go.GetComponents<Graphic>())
                 if (g.enabled && g.GetType().GetProperty("text")?.GetValue(g) is string s && s.Length > 0)
                     output.WriteLine(Path(go) + ": " + s.Replace("\n", " "));
+                else if (g is Image image && gauges.Contains(image))
+                    output.WriteLine(Path(go) + ": " + Math.Round(image.fillAmount * 100) + "%");
     }
 }

@@ -1,0 +1,151 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameTests {
+    /// <summary>Starts a run from the Lobby's start button, with the partner the Lobby's story gives (or another)
+    /// and the rooms built.</summary>
+    static Session StartRun(int pet = 19, int seed = 1, int built = 1) {
+        var s = Lobby.Enter(setup: p => {
+            Lobby.PastStory(p);
+            p.playerData.BuildData = built;
+            p.playerData.SetPetUsable(pet - 1);
+            p.playerData.SelectedPetID = pet;
+        });
+        s.Run("seed " + seed, "press LobbyManager.GameStart", "wait 1");
+        return s;
+    }
+
+    /// <summary>Puts numbers on cells: pairs of cell index and number.</summary>
+    static void Board(params int[] cellAndNumber) {
+        for (int i = 0; i < cellAndNumber.Length; i += 2)
+            PlayManager.Instance.Cells.transform.GetChild(cellAndNumber[i]).GetComponent<CellBehaviour>().SetCellData(cellAndNumber[i + 1]);
+    }
+
+    static int Cell(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>().cellData;
+
+    /// <summary>Makes the next piece (one number, or a pair) and lets it come in.</summary>
+    static void Next(Session s, int first, int second = 0) {
+        NextCellManager.Instance.ClearCurrent();
+        NextCellManager.Instance.GenerateNextCell(new[] { first, second });
+        s.Run("wait 1");
+    }
+
+    /// <summary>Runs the command (a drag), waits for the turn to end and returns what show prints then.</summary>
+    static string Turn(Session s, string command) {
+        s.Run(command, "wait 0.5");
+        for (int i = 0; i < 40 && !(PlayManager.Instance.gameState == GameState.Playing && NextCellManager.Instance.NextCells[0].gameObject.activeSelf); i++) s.Run("wait 0.5");
+        return s.Run("show");
+    }
+
+    static PetData Pet => PlayManager.Instance.pet.petData;
+    static IntruderManager Intruder => PlayManager.Instance.intruder;
+
+    [Fact]
+    public void AStartedRunShowsTheEmptyBoardTheFirstIntruderAndThePartner() {
+        using var s = StartRun();
+        var shown = s.Run("show");
+        Assert.Contains("scene: Game", shown);
+        Assert.DoesNotContain("Cells/", shown);
+        Assert.Contains("TopUI/ScoreText: 0", shown);
+        Assert.Contains("TopUI/HighScoreText: 0", shown);
+        Assert.Contains($"PlayerHP/HPText: {Pet.PetHP} / {Pet.PetHP}", shown);
+        Assert.Contains("ManaGage: 0%", shown);
+        Assert.Contains("Intruder/HPText: 180 / 180", shown);
+        Assert.Contains("IntruderLevelText: LEVEL 1", shown);
+        Assert.Contains("NextCellManager/NextCell0/Character/Piece", shown);
+        Assert.Contains("PotionButton/CostText: 100", shown);
+        Assert.Contains("UndoButton/CostText: 40", shown);
+        Assert.Equal(1, Intruder.CurrentIntruderData.petID);
+        Assert.Equal(0, Intruder.AttackGage.Count);
+        Assert.Equal(19, Pet.petID);
+        Assert.True(GameUI.Instance.EmoticonList.transform.GetChild((int)EmoticonType.Joy).gameObject.activeSelf);
+        Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
+    }
+
+    [Fact]
+    public void PiecesArePlacedTurnedAndMergedAndAMistakeChangesNothing() {
+        using var s = StartRun();
+        var audio = AudioManager.Instance;
+        Intruder.CurrentHP = 10000;
+        Board(8, 1, 10, 1, 4, 2, 5, 2, 13, 3, 14, 3);
+        Next(s, 1);
+        s.Run("drag NextCell0 Cell8");                  // a filled cell
+        Assert.Equal("ACTION_ERROR", audio.SFXAudio.oneShots[^1].name);
+        s.Run("drag NextCell0 Pet");                    // off the board
+        Assert.Equal("ACTION_ERROR", audio.SFXAudio.oneShots[^1].name);
+        Assert.Equal(new Vector3(0, -3.5f), NextCellManager.Instance.transform.position);
+        Assert.Equal(0, Cell(9));
+        Assert.Equal(1, (int)NextCellManager.Instance.NextCells[0].cellData);
+
+        var shown = s.Run("drag NextCell0 Cell9", "wait 4.2", "show");    // 1s merge into 2, 2s into 3, 3s into 4
+        Assert.Equal(4, Cell(9));
+        Assert.True(new[] { 8, 10, 4, 5, 13, 14 }.All(c => Cell(c) == 0));
+        Assert.Contains("ComboText: 3COMBO!", shown);
+        Assert.Contains("SpecialComboPanel/ComboTitle: TRIPLE CHAIN", shown);
+        shown = s.Run("wait 1.5", "show");
+        Assert.Contains("GreatText(Clone): GREAT!", shown);
+        Assert.Contains("BonusText: +50", shown);
+        int score = 18 * (10 + Pet.AttackPoint) + 100;   // three cells a merge, times the combo count 1, 2, 3, and the special combo
+        Assert.Contains($"TopUI/ScoreText: {score:N0}", shown);
+        Assert.Contains($"TopUI/HighScoreText: {score:N0}", shown);
+        Turn(s, "wait 0");
+        Assert.Equal(5 + 50, (int)PlayManager.Instance.EarnCoin);     // the partner's 5 for a merge of 1s, and the great combo's 50
+
+        Board(0, 7, 1, 7, 6, 3);                        // the top number clears itself and the cells around it
+        Next(s, 7);
+        Turn(s, "drag NextCell0 Cell2");
+        Assert.True(new[] { 0, 1, 2, 6 }.All(c => Cell(c) == 0));
+
+        Next(s, 5, 6);
+        s.Run("press NextCellManager.Rotate true", "wait 0.5");
+        Turn(s, "drag NextCell0 Cell16");
+        Assert.Equal(5, Cell(16));
+        Assert.Equal(6, Cell(12));                      // the pair's second number, turned to the upper left
+    }
+
+    [Fact]
+    public void MergesHitTheIntruderWhoseAttacksTakeHpUnlessTheShieldBlocks() {
+        using var s = StartRun();
+        var guards = WeaponGuardManager.Instance;
+        var player = PlayManager.Instance.player;
+        guards.SetGuardData(200);
+        Board(8, 1, 10, 1, 5, 2);
+        Next(s, 1);
+        var shown = s.Run("drag NextCell0 Cell9", "wait 2", "show");
+        int hit = 3 * (10 + Pet.AttackPoint);
+        Assert.Contains($"DamageText(Clone): {hit}", shown);
+        Assert.Contains($"Intruder/HPText: {180 - hit} / 180", shown);
+        Assert.Contains("AttackTimerText: 1", Turn(s, "wait 0"));
+
+        Intruder.CurrentLevel = 4;
+        Intruder.CurrentHP = 1;
+        Next(s, 2);
+        shown = s.Run("drag NextCell0 Cell4", "wait 2", "show");         // monsters of 2 break the last guard
+        Assert.True(guards.ShieldCreated);
+        Assert.Contains("SHIELD READY!", shown);
+        Assert.Contains("BossAppearPanel/BossName: ", s.Run("wait 2", "show"));
+        shown = Turn(s, "wait 0");
+        Assert.Contains("IntruderLevelText: LEVEL 5", shown);
+        Assert.Contains("Intruder/HPText: 500 / 500", shown);
+        Assert.Equal(5 + 16, (int)PlayManager.Instance.EarnCoin);     // a merge of 1s, and the level 4 intruder's 16
+
+        int hp = player.CurrentHP;
+        Intruder.attackCoolTimeCount = 5;
+        Next(s, 1);
+        shown = s.Run("drag NextCell0 Cell16", "wait 2", "show");
+        Assert.Contains("Miss!!", shown);
+        Assert.Equal(hp, player.CurrentHP);
+        Assert.False(guards.ShieldCreated);
+        Assert.Contains(GameUI.Instance.NextShieldCellImages, i => i.gameObject.activeSelf && i.sprite.name.StartsWith("MiniCell"));
+
+        Turn(s, "wait 0");
+        player.CurrentHP = 3;
+        Intruder.attackCoolTimeCount = 5;
+        Next(s, 1);
+        shown = s.Run("drag NextCell0 Cell18", "wait 5", "show");
+        Assert.Contains($"PlayerHP/HPText: 0 / {player.InitHP}", shown);
+        Assert.Equal(GameState.GameOver, PlayManager.Instance.gameState);
+        Assert.Contains("ContinuePanel/Canvas/Dialog/TimeBarText:", shown);
+    }
+}
