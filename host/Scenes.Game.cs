@@ -14,7 +14,10 @@ using UnityEngine.UI;
 public static partial class Scenes {
     static readonly float RowHeight = Mathf.Sqrt(3f) / 2f;
 
+    static Transform prefabs;
+
     static void Game() {
+        prefabs = Obj("Prefabs", null, false).transform;
         var camera = Obj("Main Camera", null, true, typeof(Camera), typeof(ProCamera2DShake), typeof(GameCamera));
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0, 0, -10);
@@ -60,7 +63,7 @@ public static partial class Scenes {
         Parts(combo, combo.BonusPanel);
 
         play.fireBallManager = Add<FireBallManager>("FireBallManager");
-        play.fireBallManager.FireBallPrefab = Obj("FireBall", null, false, typeof(Rigidbody2D), typeof(ProjectileScript));
+        play.fireBallManager.FireBallPrefab = Prefab<ProjectileScript>("FireBall", typeof(Rigidbody2D)).gameObject;
         Parts(play.fireBallManager, play.fireBallManager.transform);
         play.fireBallManager.spawnPosition.position = new Vector3(-2, 3.5f);
 
@@ -118,7 +121,7 @@ public static partial class Scenes {
 
     /// <summary>The character of a piece: its number on it, its colour, its animation.</summary>
     static GameObject Piece(int number) {
-        var piece = Obj("Piece" + number, null, false, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterProperty), typeof(Text));
+        var piece = Obj("Piece" + number, prefabs, false, typeof(SpriteRenderer), typeof(Animator), typeof(CharacterProperty), typeof(Text));
         piece.GetComponent<Text>().text = number.ToString();
         return piece;
     }
@@ -392,9 +395,10 @@ public static partial class Scenes {
 
     // ---- building blocks of this scene ----
 
-    /// <summary>A prefab: built once, kept inactive, copied by the code.</summary>
+    /// <summary>A prefab: built once, kept out of the scene under the inactive Prefabs, copied by the code.
+    /// Active itself, as its asset is, so that a copy starts active.</summary>
     static T Prefab<T>(string name, params Type[] more) where T : Component =>
-        Obj(name, null, false, more.Append(typeof(T)).ToArray()).GetComponent<T>();
+        Obj(name, prefabs, true, more.Append(typeof(T)).ToArray()).GetComponent<T>();
 
     /// <summary>For each leaf part the behaviour's inspector leaves unset (a text, image, button, effect, sound,
     /// animator, sprite, transform or plain object), a child of `under` named after the field holding it;

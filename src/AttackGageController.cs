@@ -54,6 +54,7 @@ public class AttackGageController : MonoBehaviour {
                 OnFull();
             }
             gageTwinkle = true;
+            StartCoroutine(twinkleAttackGage());
 			iTween.PunchScale(gameObject, Vector3.one * 0.5f, 0.5f);
 
             // Assumes at least five segments; each bobs 0.1 up and down ten times, staggered by

@@ -256,10 +256,14 @@ public class BossSkillManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Left empty, so every emoticon call made by the skills currently shows nothing.
+    /// A new emoticon replaces the one showing, and hides after its own time.
     /// </summary>
     public void ShowEmoticon(EmoticonType type, float time = 3f)
     {
+        if (ieShowEmoticon != null)
+            StopCoroutine(ieShowEmoticon);
+        ieShowEmoticon = IEShowEmoticon(type, time);
+        StartCoroutine(ieShowEmoticon);
     }
 
     /// <summary>

@@ -129,7 +129,7 @@ public class GameUI : Singleton<GameUI>
 
     /// <summary>
     /// A value above zero is a cell type, and value n uses MiniCellSprites[n - 1], so 3 uses sprite
-    /// index 2. Shown images fill slots from the front; a value of zero or less hides a slot.
+    /// index 2. Shown images fill slots from the front; the slots after them are hidden.
     /// </summary>
     public void ShowNextShieldPopup(int[] ShieldCells)
     {
@@ -142,10 +142,10 @@ public class GameUI : Singleton<GameUI>
                 NextShieldCellImages[ActiveCellCount].sprite = MiniCellSprites[ShieldCells[i] - 1];
                 ActiveCellCount++;
             }
-            else
-            {
-                NextShieldCellImages[i].gameObject.SetActive(false);
-            }
+        }
+        for (int i = ActiveCellCount; i < NextShieldCellImages.Length; i++)
+        {
+            NextShieldCellImages[i].gameObject.SetActive(false);
         }
 
         // This completes any running tween, then grows the panel over 0.5s, holds it for 2s and

@@ -366,7 +366,7 @@ public class Pet : MonoBehaviour
     public void ShowPetDesction()
     {
         // Only while the game is running, so clicks during other states do nothing.
-        if (Singleton<PlayManager>.Instance.gameState == GameState.Run)
+        if (Singleton<PlayManager>.Instance.gameState == GameState.Playing)
         {
             ShowEmoticon(EmoticonType.QuestionMark);
 

@@ -1193,9 +1193,6 @@ public class PlayManager : Singleton<PlayManager>
         return returnValue;
     }
 
-    /// <summary>
-    /// The loop breaks on the first empty cell, so the result is only 0 or 1.
-    /// </summary>
     public int GetEmptyCellCount()
     {
         int count = 0;
@@ -1205,7 +1202,6 @@ public class PlayManager : Singleton<PlayManager>
             if (cell.cellData == 0 && !cell.HasSpecialCell(BossSkillType.StoneCell))
             {
                 count++;
-                break;
             }
         }
         return count;

@@ -66,10 +66,11 @@ public class UI_SkillButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike Lock, this leaves the locker image as it is.
+    /// Unlike Lock, this leaves the locker image as it is, and a locked button stays off.
     /// </summary>
     public void SetInteractable(bool _interactable)
     {
+        _interactable &= !LockerImage.gameObject.activeSelf;
         button.interactable = _interactable;
         UpdateGhrapicColor(_interactable ? Color.white : Color.gray);
     }

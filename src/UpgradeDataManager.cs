@@ -74,7 +74,8 @@ public class UpgradeDataManager : Singleton<UpgradeDataManager>
     }
 
     /// <summary>
-    /// With building 6, e.g. 30 plus 10 gives 40; the setter replaces only the base amount.
+    /// With building 6, e.g. 30 plus 10 gives 40; the setter sets that total, moving the base by the
+    /// difference.
     /// </summary>
     public float ManaPotionGenerationPoint
     {
@@ -89,7 +90,7 @@ public class UpgradeDataManager : Singleton<UpgradeDataManager>
         }
         set
         {
-            DefaultManaPotionFillAmount = value;
+            DefaultManaPotionFillAmount += value - ManaPotionGenerationPoint;
         }
     }
 }

@@ -5,7 +5,7 @@ using Xunit;
 public class GameTests {
     /// <summary>Starts a run from the Lobby's start button, with the partner the Lobby's story gives (or another)
     /// and the rooms built.</summary>
-    static Session StartRun(int pet = 19, int seed = 1, int built = 1) {
+    internal static Session StartRun(int pet = 19, int seed = 1, int built = 1) {
         var s = Lobby.Enter(setup: p => {
             Lobby.PastStory(p);
             p.playerData.BuildData = built;
@@ -17,22 +17,23 @@ public class GameTests {
     }
 
     /// <summary>Puts numbers on cells: pairs of cell index and number.</summary>
-    static void Board(params int[] cellAndNumber) {
+    internal static void Board(params int[] cellAndNumber) {
         for (int i = 0; i < cellAndNumber.Length; i += 2)
-            PlayManager.Instance.Cells.transform.GetChild(cellAndNumber[i]).GetComponent<CellBehaviour>().SetCellData(cellAndNumber[i + 1]);
+            CellAt(cellAndNumber[i]).SetCellData(cellAndNumber[i + 1]);
     }
 
-    static int Cell(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>().cellData;
+    internal static CellBehaviour CellAt(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>();
+    internal static int Cell(int index) => CellAt(index).cellData;
 
     /// <summary>Makes the next piece (one number, or a pair) and lets it come in.</summary>
-    static void Next(Session s, int first, int second = 0) {
+    internal static void Next(Session s, int first, int second = 0) {
         NextCellManager.Instance.ClearCurrent();
         NextCellManager.Instance.GenerateNextCell(new[] { first, second });
         s.Run("wait 1");
     }
 
     /// <summary>Runs the command (a drag), waits for the turn to end and returns what show prints then.</summary>
-    static string Turn(Session s, string command) {
+    internal static string Turn(Session s, string command) {
         s.Run(command, "wait 0.5");
         for (int i = 0; i < 40 && !(PlayManager.Instance.gameState == GameState.Playing && NextCellManager.Instance.NextCells[0].gameObject.activeSelf); i++) s.Run("wait 0.5");
         return s.Run("show");
@@ -147,5 +148,128 @@ public class GameTests {
         Assert.Contains($"PlayerHP/HPText: 0 / {player.InitHP}", shown);
         Assert.Equal(GameState.GameOver, PlayManager.Instance.gameState);
         Assert.Contains("ContinuePanel/Canvas/Dialog/TimeBarText:", shown);
+    }
+}
+
+public class GameSkillAndPartnerTests {
+    static Session StartRun(int pet = 19, int built = 1) => GameTests.StartRun(pet, 1, built);
+    static IntruderManager Intruder => PlayManager.Instance.intruder;
+    static ManaSystem Mana => ManaSystem.Instance;
+    static bool BossShows(EmoticonType type) => PlayManager.Instance.bossSkillManager.BossEmoticonList.activeSelf
+        && PlayManager.Instance.bossSkillManager.BossEmoticonList.transform.GetChild((int)type).gameObject.activeSelf;
+
+    /// <summary>The current intruder uses the skill of that intruder pet.</summary>
+    static void Skill(int pet) {
+        Intruder.CurrentIntruder.SetPetData(PetDataManager.Instance.GetPetData(pet));
+        Intruder.CurrentIntruder.SkillActivate();
+    }
+
+    static T Over<T>(int cell) => GameTests.CellAt(cell).GetComponentInChildren<T>();
+
+    [Fact]
+    public void IntrudersFreezePetrifyBurnDrainAndSilenceAndTheBossShowsItsFace() {
+        using (var s = StartRun()) {
+            GameTests.Board(8, 1, 10, 1);
+            Skill(7);                                           // ice on both pieces
+            Assert.Contains("SkillTitleText: FREEZE!", s.Run("show"));
+            Assert.True(BossShows(EmoticonType.IceCell));
+            GameTests.Next(s, 1);
+            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Assert.Equal((2, 1, 1), (GameTests.Cell(9), GameTests.Cell(8), GameTests.Cell(10)));   // the iced pieces stay
+            Assert.Equal(1, Over<IceCell>(8).HP);
+
+            Skill(9);                                           // stone on the one free piece
+            Assert.Equal(0, GameTests.Cell(9));
+            int turns = Over<StoneCell>(9).TurnDuration;
+            Assert.Contains($"Cell9/StoneCell(Clone)/TurnLeftText: {turns}", s.Run("show"));
+            Assert.Contains("SkillTitleText: PETRIFY!", s.Run("show"));
+
+            Mana.SetMana(50);
+            Skill(4);                                           // grade 2: 30 mana burnt
+            Assert.Equal(20, Mana.Mana);
+            Assert.True(BossShows(EmoticonType.Mana));
+            Skill(6);                                           // grade 2: mana generation 5 less 2
+            Assert.Equal(3, Mana.ManaGeneration);
+            Skill(5);                                           // one skill button silenced for 10 turns
+            var locked = GameUI.Instance.SkillButtons.Single(b => b.IsLock);
+            Assert.Contains($"{locked.name}/LockerImage/LockText: 10", s.Run("show"));
+            Assert.True(BossShows(EmoticonType.Laugh));
+            GameTests.Next(s, 1);
+            var shown = GameTests.Turn(s, "drag NextCell0 Cell16");
+            Assert.Equal(23, Mana.Mana);
+            Assert.Contains($"Cell9/StoneCell(Clone)/TurnLeftText: {turns - 1}", shown);
+            Assert.Contains($"{locked.name}/LockerImage/LockText: 9", shown);
+        }
+        using (var s = StartRun(34)) {                          // the Beholder withstands mana burn
+            Mana.SetMana(50);
+            Skill(4);
+            Assert.Equal(50, Mana.Mana);
+            Assert.True(BossShows(EmoticonType.Embarrassed));
+        }
+    }
+
+    [Fact]
+    public void EachPartnerActsAsItsAbilitySaysAndATapShowsIt() {
+        using (var s = StartRun()) {
+            var pet = PlayManager.Instance.pet.petData;
+            var shown = s.Run("tap Pet", "show");
+            Assert.Contains("TextWithImagePanel/imageText: " + (pet.explainText + "\n\n<color=red>" + pet.abilityText + "</color>").Replace("\n", " "), shown);
+            Assert.Contains("Each merge of 1s: +5 coins.", shown);
+        }
+        using (var s = StartRun(15)) {                          // Hero Magician: fireball, change and undo cost 5 less
+            var shown = s.Run("show");
+            Assert.Contains("FireballButton/CostText: 50", shown);
+            Assert.Contains("ChangeButton/CostText: 40", shown);
+            Assert.Contains("UndoButton/CostText: 35", shown);
+        }
+        using (var s = StartRun(16)) {                          // Hero Priestess: max mana 150 and 2 more each turn
+            GameTests.Next(s, 1);
+            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Assert.Equal((150f, 7f), (Mana.InitMaxMana, Mana.Mana));
+        }
+        using (var s = StartRun(3)) {                           // Novice Archer: attack 5 more at low mana
+            GameTests.Board(8, 1, 10, 1);
+            GameTests.Next(s, 1);
+            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Assert.Equal(3 * (10 + 2 + 5), PlayManager.Instance.Score);
+        }
+        using (var s = StartRun(1)) {                           // Novice Boy: 20 coins for each intruder defeated
+            Intruder.CurrentHP = 1;
+            GameTests.Board(8, 1, 10, 1);
+            GameTests.Next(s, 1);
+            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Assert.Equal(20 + 4, (int)PlayManager.Instance.EarnCoin);
+        }
+    }
+
+    [Fact]
+    public void ZealotCountsTheEmptyBoardAndToolShopLadyAddsHerManaOnce() {
+        using (var s = StartRun(12)) {                          // Zealot: attack 5 more while half the board is empty
+            GameTests.Next(s, 1);
+            Assert.Contains("AttackPointText: 11", GameTests.Turn(s, "drag NextCell0 Cell9"));
+        }
+        using (var s = StartRun(8, built: 1 | 1 << 6)) {        // Tool Shop Lady with the Prison: 30 + 10 + 10 mana
+            Assert.Contains("ManaGage: 50%", s.Run("press PlayManager.UseManaPotion", "show"));
+        }
+    }
+
+    [Fact]
+    public void TheShieldPopupTheFullGaugeAndASilencedButtonShowWhatTheyHold() {
+        using var s = StartRun();
+        var ui = GameUI.Instance;
+        ui.ShowNextShieldPopup(new[] { 1, 2, 3 });
+        ui.ShowNextShieldPopup(new[] { 3, 0, 2 });            // a gap in the guard set
+        Assert.Equal(new[] { true, true, false }, ui.NextShieldCellImages.Select(i => i.gameObject.activeSelf));
+        Assert.Equal("MiniCell2", ui.NextShieldCellImages[1].sprite.name);
+
+        PlayManager.Instance.bossSkillManager.SilenceSkill(1 << 3, 10);   // undo silenced
+        Intruder.attackCoolTimeCount = 4;
+        GameTests.Next(s, 1);
+        GameTests.Turn(s, "drag NextCell0 Cell9");
+        Assert.True(ui.SkillButtons[3].IsLock);
+        var blinks = Enumerable.Range(0, 8).Select(_ => { s.Run("wait 0.05"); return Intruder.AttackGage.Gages[0].enabled; }).ToList();
+        Assert.Equal(5, Intruder.AttackGage.Count);
+        Assert.Contains(true, blinks);
+        Assert.Contains(false, blinks);
     }
 }
