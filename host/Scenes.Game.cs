@@ -23,6 +23,7 @@ public static partial class Scenes {
         camera.transform.position = new Vector3(0, 0, -10);
         camera.GetComponent<ProCamera2DShake>().ShakePresets.AddRange(new[] { "PlayerHit", "LargeExplosion" }.Select(n => new ShakePreset { name = n }));
         Add<EventSystem>("EventSystem");
+        Add<AnalyticsManager>("AnalyticsManager");
 
         var sprites = Add<SpriteData>("SpriteData");
         sprites.CellSpritedata = Enumerable.Range(0, 8).Select(i => new Sprite { name = "Cell" + i }).ToArray();

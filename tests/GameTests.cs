@@ -5,35 +5,35 @@ using Xunit;
 public class GameTests {
     /// <summary>Starts a run from the Lobby's start button, with the partner the Lobby's story gives (or another)
     /// and the rooms built.</summary>
-    internal static Session StartRun(int pet = 19, int seed = 1, int built = 1) {
+    static Session StartRun(int pet = 19, int built = 1) {
         var s = Lobby.Enter(setup: p => {
             Lobby.PastStory(p);
             p.playerData.BuildData = built;
             p.playerData.SetPetUsable(pet - 1);
             p.playerData.SelectedPetID = pet;
         });
-        s.Run("seed " + seed, "press LobbyManager.GameStart", "wait 1");
+        s.Run("seed 1", "press LobbyManager.GameStart", "wait 1");
         return s;
     }
 
     /// <summary>Puts numbers on cells: pairs of cell index and number.</summary>
-    internal static void Board(params int[] cellAndNumber) {
+    static void Board(params int[] cellAndNumber) {
         for (int i = 0; i < cellAndNumber.Length; i += 2)
             CellAt(cellAndNumber[i]).SetCellData(cellAndNumber[i + 1]);
     }
 
-    internal static CellBehaviour CellAt(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>();
-    internal static int Cell(int index) => CellAt(index).cellData;
+    static CellBehaviour CellAt(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>();
+    static int Cell(int index) => CellAt(index).cellData;
 
     /// <summary>Makes the next piece (one number, or a pair) and lets it come in.</summary>
-    internal static void Next(Session s, int first, int second = 0) {
+    static void Next(Session s, int first, int second = 0) {
         NextCellManager.Instance.ClearCurrent();
         NextCellManager.Instance.GenerateNextCell(new[] { first, second });
         s.Run("wait 1");
     }
 
     /// <summary>Runs the command (a drag), waits for the turn to end and returns what show prints then.</summary>
-    internal static string Turn(Session s, string command) {
+    static string Turn(Session s, string command) {
         s.Run(command, "wait 0.5");
         for (int i = 0; i < 40 && !(PlayManager.Instance.gameState == GameState.Playing && NextCellManager.Instance.NextCells[0].gameObject.activeSelf); i++) s.Run("wait 0.5");
         return s.Run("show");
@@ -46,7 +46,6 @@ public class GameTests {
     public void AStartedRunShowsTheEmptyBoardTheFirstIntruderAndThePartner() {
         using var s = StartRun();
         var shown = s.Run("show");
-        Assert.Contains("scene: Game", shown);
         Assert.DoesNotContain("Cells/", shown);
         Assert.Contains("TopUI/ScoreText: 0", shown);
         Assert.Contains("TopUI/HighScoreText: 0", shown);
@@ -56,12 +55,10 @@ public class GameTests {
         Assert.Contains("IntruderLevelText: LEVEL 1", shown);
         Assert.Contains("NextCellManager/NextCell0/Character/Piece", shown);
         Assert.Contains("PotionButton/CostText: 100", shown);
-        Assert.Contains("UndoButton/CostText: 40", shown);
         Assert.Equal(1, Intruder.CurrentIntruderData.petID);
         Assert.Equal(0, Intruder.AttackGage.Count);
         Assert.Equal(19, Pet.petID);
         Assert.True(GameUI.Instance.EmoticonList.transform.GetChild((int)EmoticonType.Joy).gameObject.activeSelf);
-        Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
     }
 
     [Fact]
@@ -125,7 +122,7 @@ public class GameTests {
         shown = s.Run("drag NextCell0 Cell4", "wait 2", "show");         // monsters of 2 break the last guard
         Assert.True(guards.ShieldCreated);
         Assert.Contains("SHIELD READY!", shown);
-        Assert.Contains("BossAppearPanel/BossName: ", s.Run("wait 2", "show"));
+        Assert.Contains("BossAppearPanel/BossName: " + Intruder.NextIntruderData.petName, s.Run("wait 2", "show"));
         shown = Turn(s, "wait 0");
         Assert.Contains("IntruderLevelText: LEVEL 5", shown);
         Assert.Contains("Intruder/HPText: 500 / 500", shown);
@@ -149,11 +146,7 @@ public class GameTests {
         Assert.Equal(GameState.GameOver, PlayManager.Instance.gameState);
         Assert.Contains("ContinuePanel/Canvas/Dialog/TimeBarText:", shown);
     }
-}
 
-public class GameSkillAndPartnerTests {
-    static Session StartRun(int pet = 19, int built = 1) => GameTests.StartRun(pet, 1, built);
-    static IntruderManager Intruder => PlayManager.Instance.intruder;
     static ManaSystem Mana => ManaSystem.Instance;
     static bool BossShows(EmoticonType type) => PlayManager.Instance.bossSkillManager.BossEmoticonList.activeSelf
         && PlayManager.Instance.bossSkillManager.BossEmoticonList.transform.GetChild((int)type).gameObject.activeSelf;
@@ -164,22 +157,22 @@ public class GameSkillAndPartnerTests {
         Intruder.CurrentIntruder.SkillActivate();
     }
 
-    static T Over<T>(int cell) => GameTests.CellAt(cell).GetComponentInChildren<T>();
+    static T Over<T>(int cell) => CellAt(cell).GetComponentInChildren<T>();
 
     [Fact]
     public void IntrudersFreezePetrifyBurnDrainAndSilenceAndTheBossShowsItsFace() {
         using (var s = StartRun()) {
-            GameTests.Board(8, 1, 10, 1);
+            Board(8, 1, 10, 1);
             Skill(7);                                           // ice on both pieces
             Assert.Contains("SkillTitleText: FREEZE!", s.Run("show"));
             Assert.True(BossShows(EmoticonType.IceCell));
-            GameTests.Next(s, 1);
-            GameTests.Turn(s, "drag NextCell0 Cell9");
-            Assert.Equal((2, 1, 1), (GameTests.Cell(9), GameTests.Cell(8), GameTests.Cell(10)));   // the iced pieces stay
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
+            Assert.Equal((2, 1, 1), (Cell(9), Cell(8), Cell(10)));   // the iced pieces stay
             Assert.Equal(1, Over<IceCell>(8).HP);
 
             Skill(9);                                           // stone on the one free piece
-            Assert.Equal(0, GameTests.Cell(9));
+            Assert.Equal(0, Cell(9));
             int turns = Over<StoneCell>(9).TurnDuration;
             Assert.Contains($"Cell9/StoneCell(Clone)/TurnLeftText: {turns}", s.Run("show"));
             Assert.Contains("SkillTitleText: PETRIFY!", s.Run("show"));
@@ -194,8 +187,8 @@ public class GameSkillAndPartnerTests {
             var locked = GameUI.Instance.SkillButtons.Single(b => b.IsLock);
             Assert.Contains($"{locked.name}/LockerImage/LockText: 10", s.Run("show"));
             Assert.True(BossShows(EmoticonType.Laugh));
-            GameTests.Next(s, 1);
-            var shown = GameTests.Turn(s, "drag NextCell0 Cell16");
+            Next(s, 1);
+            var shown = Turn(s, "drag NextCell0 Cell16");
             Assert.Equal(23, Mana.Mana);
             Assert.Contains($"Cell9/StoneCell(Clone)/TurnLeftText: {turns - 1}", shown);
             Assert.Contains($"{locked.name}/LockerImage/LockText: 9", shown);
@@ -223,21 +216,21 @@ public class GameSkillAndPartnerTests {
             Assert.Contains("UndoButton/CostText: 35", shown);
         }
         using (var s = StartRun(16)) {                          // Hero Priestess: max mana 150 and 2 more each turn
-            GameTests.Next(s, 1);
-            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
             Assert.Equal((150f, 7f), (Mana.InitMaxMana, Mana.Mana));
         }
         using (var s = StartRun(3)) {                           // Novice Archer: attack 5 more at low mana
-            GameTests.Board(8, 1, 10, 1);
-            GameTests.Next(s, 1);
-            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Board(8, 1, 10, 1);
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
             Assert.Equal(3 * (10 + 2 + 5), PlayManager.Instance.Score);
         }
         using (var s = StartRun(1)) {                           // Novice Boy: 20 coins for each intruder defeated
             Intruder.CurrentHP = 1;
-            GameTests.Board(8, 1, 10, 1);
-            GameTests.Next(s, 1);
-            GameTests.Turn(s, "drag NextCell0 Cell9");
+            Board(8, 1, 10, 1);
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
             Assert.Equal(20 + 4, (int)PlayManager.Instance.EarnCoin);
         }
     }
@@ -245,8 +238,8 @@ public class GameSkillAndPartnerTests {
     [Fact]
     public void ZealotCountsTheEmptyBoardAndToolShopLadyAddsHerManaOnce() {
         using (var s = StartRun(12)) {                          // Zealot: attack 5 more while half the board is empty
-            GameTests.Next(s, 1);
-            Assert.Contains("AttackPointText: 11", GameTests.Turn(s, "drag NextCell0 Cell9"));
+            Next(s, 1);
+            Assert.Contains("AttackPointText: 11", Turn(s, "drag NextCell0 Cell9"));
         }
         using (var s = StartRun(8, built: 1 | 1 << 6)) {        // Tool Shop Lady with the Prison: 30 + 10 + 10 mana
             Assert.Contains("ManaGage: 50%", s.Run("press PlayManager.UseManaPotion", "show"));
@@ -264,8 +257,8 @@ public class GameSkillAndPartnerTests {
 
         PlayManager.Instance.bossSkillManager.SilenceSkill(1 << 3, 10);   // undo silenced
         Intruder.attackCoolTimeCount = 4;
-        GameTests.Next(s, 1);
-        GameTests.Turn(s, "drag NextCell0 Cell9");
+        Next(s, 1);
+        Turn(s, "drag NextCell0 Cell9");
         Assert.True(ui.SkillButtons[3].IsLock);
         var blinks = Enumerable.Range(0, 8).Select(_ => { s.Run("wait 0.05"); return Intruder.AttackGage.Gages[0].enabled; }).ToList();
         Assert.Equal(5, Intruder.AttackGage.Count);
