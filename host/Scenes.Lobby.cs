@@ -28,11 +28,11 @@ public static partial class Scenes {
 
     /// <summary>A screen that UIController opens by its key: the object holding the screen's script and its
     /// UI_CanvasCameraPair stays active, its Canvas (first child: the dialog) and Camera are what open and close.</summary>
-    static T Screen<T>(string name, string key, params Type[] more) where T : Component {
-        var root = Obj(name, null, true, new[] { typeof(T) }.Concat(more).ToArray());
+    static T Screen<T>(string name, string key, bool onCanvas = false) where T : Component {
+        var root = Obj(name, null, true, onCanvas ? new[] { typeof(Canvas), typeof(GraphicRaycaster), typeof(T) } : new[] { typeof(T) });
         var pair = root.GetComponent<UI_CanvasCameraPair>() ?? root.AddComponent<UI_CanvasCameraPair>();
         pair.PairKey = key;
-        pair.PairCanvas = Obj("Canvas", root.transform, true, typeof(Canvas), typeof(GraphicRaycaster)).GetComponent<Canvas>();
+        pair.PairCanvas = onCanvas ? root.GetComponent<Canvas>() : Obj("Canvas", root.transform, true, typeof(Canvas), typeof(GraphicRaycaster)).GetComponent<Canvas>();
         Obj("Dialog", pair.PairCanvas.transform, true, typeof(Image));
         pair.PairCamera = Add<Camera>("Camera", root.transform);
         return root.GetComponent<T>();
@@ -203,6 +203,7 @@ public static partial class Scenes {
         var rating = Screen<RatingUsPanel>("RatingUsPanel", "RatingUsPanel");
         Button("OKButton", Dialog(rating), rating, "OnOK");
         Button("NoButton", Dialog(rating), rating, "OnNo");
+        LobbyScreens(menu.transform, main.PairCanvas, shopButton);
 
         // The story: the first visit's events in child order, and the actions they hand on to.
         var guider = Add<BuildStructureGuider>("BuildStructureGuider");
@@ -222,6 +223,92 @@ public static partial class Scenes {
         var start = Add<GameEventData>("FirstStartEvent", events.transform);
         (start.eventId, start.RequireProgressNumber, start.EventProgressor) = ("FirstStart", 1, startProgressor);
         (start.IsTriggerByParameter, start.RequireParameter) = (true, new[] { "entrance_built" });
+    }
+
+    /// <summary>The shop, settings, credits, exit, the ad button and the services they call.</summary>
+    static void LobbyScreens(Transform menu, Canvas mainCanvas, Button shopButton) {
+        Add<DialogPanelManager>("DialogPanelManager");
+
+        var adButton = Obj("ADWatchButton", menu, true, typeof(Image), typeof(Button), typeof(ADWatchButton));
+        adButton.GetComponent<Button>().onClick.AddPersistentListener(adButton.GetComponent<ADWatchButton>(), "OnMakeMoneyClick");
+        var rank = Add<UI_RankAndAchievement>("RankAndAchievement", menu);
+        Button("LeaderboardButton", rank.transform, rank, "OnLeaderboardShow");
+        Button("AchievementButton", rank.transform, rank, "OnAchievementShow");
+
+        // The shop: its assets (an ad for gems, gems for coins, the store's products) and its pets.
+        var shop = Screen<ShopPanel>("ShopPanel", "ShopPanel", onCanvas: true);
+        shopButton.onClick.AddPersistentListener(shop, "ShowAssetPanel");
+        Button("AssetTab", Dialog(shop), shop, "ShowAssetPanel");
+        Button("PetTab", Dialog(shop), shop, "ShowPetPanel");
+        Button("CloseButton", Dialog(shop), UIController(), "CloseUI");
+        shop.AssetPanel = Obj("AssetPanel", Dialog(shop), true, typeof(Image)).GetComponent<RectTransform>();
+        foreach (var (name, type, gems, gold, reward, product) in new[] {
+            ("AD_GEM", ShopItemType.ADReward, 0, 0, 5, ""), ("GOLD", ShopItemType.DiamondToGold, 10, 1000, 0, ""),
+            ("NOADS", ShopItemType.IAP, 0, 0, 0, "hexagon_noads"), ("GEM1", ShopItemType.IAP, 0, 0, 100, "hexagon_gem1"),
+            ("GEM2", ShopItemType.IAP, 0, 0, 500, "hexagon_gem2") }) {
+            var item = Add<ShopItem>("ShopItem_" + name, shop.AssetPanel);
+            (item.itemType, item.DiamondCost, item.rewardGold, item.rewardDiamond, item.ProductId, item.ProductName) = (type, gems, gold, reward, product, name);
+            (item.itemTitleTextString, item.itemExplainTextString) = ("UI_SHOP_" + name + "_TITLE", "UI_SHOP_" + name + "_EXPLAIN");
+            item.IsComsumableItem = name != "NOADS";
+            item.itemTitleText = Label("TitleText", item.transform, "");
+            item.itemExplainText = Label("ExplainText", item.transform, "");
+            item.itemImage = Add<Image>("ItemImage", item.transform);
+            item.itemUseButton = Button("UseButton", item.transform, item, "OnPurchaseButtonClick");
+            item.PriceText = Label("PriceText", item.itemUseButton.transform, "");
+            item.PurchasedItemPanel = Obj("PurchasedItemPanel", item.transform, true, typeof(Image));
+            if (type != ShopItemType.ADReward) continue;
+            item.NomoreAd = Obj("NomoreAd", item.transform, false, typeof(Image));
+            item.AdErrorText = Label("AdErrorText", item.NomoreAd.transform, "");
+        }
+        shop.PetPanel = Obj("PetPanel", Dialog(shop), true, typeof(Image)).GetComponent<RectTransform>();
+        shop.petItemPrefab = PetItemPrefab();
+        shop.PetGridList = Obj("PetGridList", Obj("PetScroll", shop.PetPanel, true, typeof(Image)).transform, true, typeof(Image), typeof(GridLayoutGroup));
+        shop.NoPetText = Label("NoPetText", shop.PetPanel, "No pet");
+        shop.MonsterSideFilter = Toggle("MonsterSideFilter", shop.PetPanel, true, shop, "RefreshList");
+        shop.IntruderSideFilter = Toggle("IntruderSideFilter", shop.PetPanel, true, shop, "RefreshList");
+
+        // The settings: sound, language (a menu of its own), coupons, cloud save, purchases, credits.
+        var settings = Screen<SettingPanel>("SettingPanel", "SettingPanel");
+        Button("SettingButton", menu, settings, "Show");
+        var bar = Add<MenuNavigationBarController>("MenuBar", Dialog(settings));
+        bar.backButton = Button("BackButton", bar.transform, bar, "Back", active: false);
+        bar.closeButton = Button("CloseButton", bar.transform, bar, "Close");
+        var settingMenu = Add<MenuUIItem>("SettingMenu", Dialog(settings));
+        var languageMenu = Add<MenuUIItem>("LanguageMenu", Dialog(settings));
+        (settingMenu.menuController, settingMenu.Default, languageMenu.menuController) = (bar, true, bar);
+        (settings.MusicOnImage, settings.MusicOffImage) = (new Sprite { name = "MusicOn" }, new Sprite { name = "MusicOff" });
+        settings.BGMButton = Button("BGMButton", settingMenu.transform, settings, "OnBGMClick");
+        settings.BGMImage = Add<Image>("BGMImage", settings.BGMButton.transform);
+        settings.EffectButton = Button("EffectButton", settingMenu.transform, settings, "OnEffectClick");
+        settings.EffectImage = Add<Image>("EffectImage", settings.EffectButton.transform);
+        settings.TutorialButton = Button("TutorialButton", settingMenu.transform, settings, "OnTutorialClick");
+        settings.CloudSaveButton = Button("CloudSaveButton", settingMenu.transform, settings, "OnCloudSaveClick");
+        settings.CloudLoadButton = Button("CloudLoadButton", settingMenu.transform, settings, "OnCloudLoadClick");
+        Button("RestoreButton", settingMenu.transform, settings, "RestoreClick");
+        Button("LanguageButton", settingMenu.transform, bar, "AddUI", languageMenu);
+        foreach (var (name, language) in new[] { ("KoreanButton", SystemLanguage.Korean), ("EnglishButton", SystemLanguage.English), ("ChineseButton", SystemLanguage.ChineseSimplified) })
+            Button(name, languageMenu.transform, settings, "OnLanguageClick", (int)language);
+        var coupon = Add<CouponPanel>("CouponPanel", Dialog(settings), false);
+        settings.CouponPanel = coupon.gameObject;
+        Button("CouponButton", settingMenu.transform, coupon.gameObject, "SetActive", true);
+        coupon.inputField = Obj("CouponInput", coupon.transform, true, typeof(Image), typeof(InputField)).GetComponent<InputField>();
+        Button("CouponOKButton", coupon.transform, coupon, "CheckCoupon");
+        settings.loadingPanel = Add<LoadingPanel>("LoadingPanel", Dialog(settings), false);
+        settings.loadingPanel.Icon = Add<Image>("Icon", settings.loadingPanel.transform);
+        settings.loadingPanel.loadingText = Label("LoadingText", settings.loadingPanel.transform, "");
+        settings.loadingPanel.CloseButton = Button("CloseButton", settings.loadingPanel.transform, settings.loadingPanel.gameObject, "SetActive", false, active: false);
+        (settings.loadingPanel.SaveIcon, settings.loadingPanel.LoadIcon) = (new Sprite { name = "Save" }, new Sprite { name = "Load" });
+
+        var credit = Obj("CreditPanel", null, false, typeof(Image), typeof(CreditPanel)).GetComponent<CreditPanel>();
+        (credit.canvas, credit.Dialog) = (mainCanvas, Obj("Dialog", credit.transform, true, typeof(Image)));
+        credit.CloseButton = Button("CloseButton", credit.Dialog.transform, credit, "Close");
+        Label("CreditText", credit.Dialog.transform, "Hex Dungeon");
+        Button("CreditButton", settingMenu.transform, credit, "Show");
+
+        var exit = Screen<ExitPanel>("ExitPanel", "ExitPanel");
+        UIController().ExitPair = exit.GetComponent<UI_CanvasCameraPair>();
+        Button("OKButton", Dialog(exit), exit, "OnExitGame");
+        Button("CancelButton", Dialog(exit), UIController(), "CloseUI");
     }
 
     /// <summary>The scene's UIController, made once.</summary>

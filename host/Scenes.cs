@@ -71,7 +71,16 @@ public static partial class Scenes {
         audio.BGMAudio = Add<AudioSource>("BGMAudio", audio.transform);
         audio.SFXAudio = Add<AudioSource>("SFXAudio", audio.transform);
         audio.sfxPitchAudioSource = Add<AudioSource>("sfxPitchAudioSource", audio.transform);
-        Add<GameParameter>("GameParameter").UseDontDestroyOnLoad = true;
+        var parameter = Add<GameParameter>("GameParameter");
+        parameter.UseDontDestroyOnLoad = true;
+        parameter.CouponArray = new[] { new Coupon { CouponName = "HEXDUNGEON", CoinAmount = 1000, GemAmount = 10, StartDate = "2026-01-01", ExpireDate = "2099-12-31" } };
+
+        // The services live on from the Title, as the app's first scene makes them once.
+        Add<ADManager>("ADManager").UseDontDestroyOnLoad = true;
+        Add<InAppPurchaser>("InAppPurchaser").UseDontDestroyOnLoad = true;
+        Add<AnalyticsManager>("AnalyticsManager").UseDontDestroyOnLoad = true;
+        var social = Add<SocialServiceManager>("SocialServiceManager");
+        (social.UseDontDestroyOnLoad, social.UseGPGS) = (true, true);
 
         Add<Camera>("Main Camera").tag = "MainCamera";
         var canvas = Obj("Canvas", null, true, typeof(Canvas), typeof(GraphicRaycaster)).transform;

@@ -13,6 +13,7 @@ public class ADWatchButton : MonoBehaviour
 	}
 	
     public void OnMakeMoneyClick () {
+        Singleton<ADManager>.Instance.ShowRewardedAds(OnAdsResult);
     }
 
     void OnAdsResult(ShowResult result)
@@ -23,6 +24,8 @@ public class ADWatchButton : MonoBehaviour
             // Passes the old and new diamond totals, for example 100 and 107 with the default
             // reward of 7.
             Singleton<LobbyUI>.Instance.UpdateAsset(AssetType.Diamond, (int)Singleton<GameParameter>.Instance.playerData.Diamond, (int)Singleton<GameParameter>.Instance.playerData.Diamond + AdRewardDia);
+            Singleton<GameParameter>.Instance.playerData.Diamond += AdRewardDia;
+            Singleton<GameParameter>.Instance.SaveAssetData();
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Google Mobile Ads plugin (namespace GoogleMobileAds.Api): rewarded video and
 // interstitial ads. Nothing is shown. An ad loads as soon as it is asked for; Show() runs the ad's
 // events in order to the end at once (opened, started, rewarded, closed) and uses the ad up, so
-// the next one has to be loaded again.
+// the next one has to be loaded again. The network fills three rewarded ads a day (counted in
+// PlayerPrefs); past them a shown ad closes without its reward.
 using System;
 
 #pragma warning disable CS0067 // failing to load and leaving the app never happen here
@@ -67,6 +68,9 @@ namespace GoogleMobileAds.Api
 
         string loadedAdUnitId;
 
+        /// <summary>Rewarded ads the network fills each day.</summary>
+        public const int RewardedAdsPerDay = 3;
+
         RewardBasedVideoAd() { }
 
         public void LoadAd(AdRequest request, string adUnitId)
@@ -86,10 +90,14 @@ namespace GoogleMobileAds.Api
             }
             string unit = loadedAdUnitId;
             loadedAdUnitId = null; // a shown ad is used up; a handler may load the next one
+            // The network fills RewardedAdsPerDay rewarded ads a day; past them an ad closes without its reward.
+            string shownKey = "StandInRewardedAds" + DateTime.Today.ToString("yyyyMMdd");
+            int shown = UnityEngine.PlayerPrefs.GetInt(shownKey, 0);
+            UnityEngine.PlayerPrefs.SetInt(shownKey, shown + 1);
             UnityEngine.Debug.Log("RewardBasedVideoAd shown: " + unit);
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward("reward", 1));
+            if (shown < RewardedAdsPerDay) OnAdRewarded?.Invoke(this, new Reward("reward", 1));
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Ways into the Lobby, as a player goes: Title, two taps; the story's bubbles tapped through.</summary>
@@ -29,6 +30,15 @@ public static class Lobby {
             if (!PetAcquisitionPanel.Instance.pair.IsClosed()) s.Run("tap PetAcquisitionPanel/Canvas/Dialog/CloseButton");
             s.Run("wait 4", "tap DialogueBox");
         }
+    }
+
+    /// <summary>What the game logged (standard error) while the action ran.</summary>
+    public static string Logged(Action action) {
+        var log = new System.IO.StringWriter();
+        var stderr = Console.Error;
+        Console.SetError(log);
+        try { action(); } finally { Console.SetError(stderr); }
+        return log.ToString();
     }
 
     public static DungeonCell Room(int id) => GameObject.Find("Room" + id).GetComponent<DungeonCell>();
@@ -220,5 +230,154 @@ public class LobbyTests {
         GameParameter.Instance.scenarioData.progress_number = 1;
         progressor.OnClick();                                  // a later click ends nothing again
         Assert.Equal(2, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0));
+    }
+}
+
+public class LobbyScreenTests {
+    static Session Enter(Action<GameParameter> more = null) => Lobby.Enter(setup: p => { Lobby.PastStory(p); more?.Invoke(p); });
+    static PlayerData Player => GameParameter.Instance.playerData;
+
+    [Fact]
+    public void TheShopGrantsAdGemsTradesGemsAndAsksTheStoreWhichRefuses() {
+        using var s = Enter();
+        s.Run("tap ShopButton", "wait 1.1");
+        for (int ad = 0; ad < 3; ad++) s.Run("press ShopItem_AD_GEM.OnPurchaseButtonClick", "tap ExplainPanel/Canvas/Dialog/CloseButton");
+        Assert.Equal(65, (int)Player.Diamond);
+        Assert.Contains("AdErrorText: No more ads right now.", s.Run("press ShopItem_AD_GEM.OnPurchaseButtonClick", "show"));
+        Assert.Equal(65, (int)Player.Diamond);
+        s.Run("press ShopItem_GOLD.OnPurchaseButtonClick");
+        Assert.Equal((55, 6000), ((int)Player.Diamond, (int)Player.Coin));
+        Player.Diamond = 9;
+        s.Run("press ShopItem_GOLD.OnPurchaseButtonClick");
+        Assert.Equal((9, 6000), ((int)Player.Diamond, (int)Player.Coin));
+        Assert.Contains("PopupText: Purchase failed. Please try again later.", s.Run("press ShopItem_GEM1.OnPurchaseButtonClick", "wait 0.1", "show"));
+        Assert.Equal(9, (int)Player.Diamond);
+        UnityEngine.Purchasing.StandInStore.Paid = true;
+        try {
+            s.Run("press ShopItem_GEM2.OnPurchaseButtonClick", "wait 0.1", "tap ExplainPanel/Canvas/Dialog/CloseButton", "press ShopItem_NOADS.OnPurchaseButtonClick", "wait 0.1");
+        } finally { UnityEngine.Purchasing.StandInStore.Paid = false; }
+        Assert.Equal(509, (int)Player.Diamond);
+        Assert.True(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool(GameParameter.NoADPurchasedKey, false));
+        Assert.True(GameObject.Find("ShopItem_NOADS").transform.Find("PurchasedItemPanel").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ThePetShopSellsPetsThePlayerCanPayFor() {
+        string path;
+        using (var s = Enter()) {
+            path = s.DataPath;
+            s.Run("tap ShopButton", "press ShopPanel.ShowPetPanel");
+            var items = UnityEngine.Object.FindObjectOfType<ShopPanel>().PetGridList.GetComponentsInChildren<PetItem>();
+            Assert.DoesNotContain(items, i => i.data.IsIntruder || i.data.petID == 19);
+            var hen = Array.Find(items, i => i.data.petID == 20);
+            var dragon = Array.Find(items, i => i.data.petID == 36);
+            dragon.OnPurchasePet();                            // 30,000 coins: too dear
+            Assert.False(Player.IsOwnPet(35));
+            hen.PetImage.GetComponent<Button>().onClick.Invoke();   // a tap on the pet's picture
+            Assert.Contains("ExplainPanel/Canvas/Dialog/TextWithImagePanel/ImageText: ", s.Run("show"));
+            s.Run("tap ExplainPanel/Canvas/Dialog/CloseButton");
+            hen.PurchaseButton.onClick.Invoke();
+            s.Run("wait 1");
+            Assert.True(Player.IsOwnPet(19));
+            Assert.Equal(4000, (int)Player.Coin);
+            var screen = s.Run("show");
+            Assert.Contains("PetAcquisitionPanel/Canvas/Dialog/PetNameText: Farm Hen", screen);
+            Assert.Contains("MainScreen/Canvas/CoinText: 4,000", screen);
+            Assert.False(hen.gameObject.activeSelf);
+            Assert.False(UnityEngine.Object.FindObjectOfType<RatingUsPanel>().GetComponent<UI_CanvasCameraPair>().IsClosed());
+            Player.BuildData |= 1 << 6;
+            s.Run("key escape", "key escape", "key escape", "tap ShopButton");
+            Assert.Contains(UnityEngine.Object.FindObjectOfType<ShopPanel>().PetGridList.GetComponentsInChildren<PetItem>(), i => i.data.IsIntruder);
+        }
+        using (var again = Lobby.Enter(new Session(path))) Assert.True(Player.IsOwnPet(19));
+    }
+
+    [Fact]
+    public void ManagingPetsListsOwnedOnesAndChoosesThePartner() {
+        using var s = Enter(p => p.playerData.SetPetUsable(19));
+        s.Run("tap PetButton");
+        var panel = PetManagePanel.Instance;
+        var shown = panel.PetGridList.GetComponentsInChildren<PetItem>();
+        Assert.Equal(new[] { 19, 20 }, Array.ConvertAll(shown, i => i.data.petID));
+        Assert.Equal("Partner", shown[0].SelectText.text);
+        Assert.Equal("Choose", shown[1].SelectText.text);
+        shown[1].PurchaseButton.onClick.Invoke();
+        Assert.Equal(20, (int)Player.SelectedPetID);
+        Assert.Equal(20, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.CurrentPetIDName, 0));
+        Assert.Equal("Pet_20", LobbyManager.Instance.PetAnimator.runtimeAnimatorController.name);
+        Assert.Equal(("Choose", "Partner"), (shown[0].SelectText.text, shown[1].SelectText.text));
+        s.Run("tap MonsterSideFilter");
+        Assert.Empty(panel.PetGridList.GetComponentsInChildren<PetItem>());
+    }
+
+    [Fact]
+    public void SettingsMuteSwitchLanguageRedeemCouponsAndSaveToTheCloud() {
+        using var s = Enter();
+        try {
+            s.Run("press SettingPanel.Show", "press SettingPanel.OnBGMClick", "press SettingPanel.OnEffectClick");
+            Assert.Equal(0f, AudioManager.Instance.BGMAudio.volume);
+            Assert.Equal(0f, DialogueManager.Instance.talkSoundFX.volume);
+            Assert.Equal(1, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.BGMMuteName, 0));
+            s.Run("press SettingPanel.OnBGMClick");
+            Assert.Equal(0.5f, AudioManager.Instance.BGMAudio.volume);
+
+            s.Run("press CouponPanel.SetActive", "type CouponInput NOSUCHCODE", "press CouponPanel.CheckCoupon");
+            Assert.Contains("PopupText: 사용 할 수 없는 코드입니다.", s.Run("show"));
+            s.Run("type CouponInput HEXDUNGEON", "press CouponPanel.CheckCoupon");
+            Assert.Equal((6000, 60), ((int)Player.Coin, (int)Player.Diamond));
+            s.Run("press CouponPanel.SetActive", "type CouponInput HEXDUNGEON", "press CouponPanel.CheckCoupon");
+            Assert.Contains("PopupText: 이미 사용된 코드입니다.", s.Run("show"));
+            Assert.Equal(6000, (int)Player.Coin);
+
+            Assert.Contains("LoadingText: Success!", s.Run("press SettingPanel.OnCloudSaveClick", "wait 0.5", "show"));
+            Player.Coin = 1;
+            s.Run("press LoadingPanel.SetActive", "press SettingPanel.OnCloudLoadClick", "wait 0.5");
+            Assert.Equal(6000, (int)Player.Coin);
+            Assert.Contains("PopupText: RESTORE FAIL!", s.Run("press SettingPanel.Show", "press SettingPanel.RestoreClick", "wait 0.1", "show"));
+
+            s.Run("press MenuNavigationBarController.AddUI", "press SettingPanel.OnLanguageClick 23", "wait 0.1");
+            Assert.Contains("BuildingItem0/TitleText: 입구", s.Run("tap BuildListButton", "show"));
+        } finally { GameData.SetLanguage(SystemLanguage.English); }
+    }
+
+    [Fact]
+    public void ThePlayerSignsInAndTheServicesScreensAndReportsAreLogged() {
+        var log = Lobby.Logged(() => {
+            using var s = Enter(p => p.playerData.BuildData = 0);
+            Assert.True(Social.localUser.authenticated);
+            s.Run("press UI_RankAndAchievement.OnLeaderboardShow", "press UI_RankAndAchievement.OnAchievementShow");
+            Lobby.Build(s, 0);
+        });
+        Assert.Contains("Social.ShowLeaderboardUI", log);
+        Assert.Contains("Social.ShowAchievementsUI", log);
+        Assert.Contains("Social.ReportProgress " + GPGSIds.achievement_welcome_to_the_dungeon + " 100", log);
+    }
+
+    [Fact]
+    public void CreditsRatingAndTheBackKeyCloseTheirScreensAndTheExitPanelQuits() {
+        using var s = Enter();
+        Assert.Contains("CreditText: Hex Dungeon", s.Run("press SettingPanel.Show", "press CreditPanel.Show", "wait 1.1", "show"));
+        Assert.DoesNotContain("CreditText", s.Run("press CreditPanel.Close", "wait 0.5", "show"));
+        s.Run("key escape");
+        Assert.True(UnityEngine.Object.FindObjectOfType<SettingPanel>().pair.IsClosed());
+        RatingUsPanel.Instance.Show();
+        Assert.Contains("OpenURL market://", Lobby.Logged(() => s.Run("press RatingUsPanel.OnOK")));
+        RatingUsPanel.Instance.Show();
+        s.Run("press RatingUsPanel.OnNo");
+        Assert.True(GameParameter.Instance.UserDoRating);
+        Assert.True(RatingUsPanel.Instance.GetComponent<UI_CanvasCameraPair>().IsClosed());
+        s.Run("key escape");
+        Assert.False(UnityEngine.Object.FindObjectOfType<ExitPanel>().GetComponent<UI_CanvasCameraPair>().IsClosed());
+        s.Run("press ExitPanel.OnExitGame");
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void TheAdButtonAddsItsGemsAndSavesThem() {
+        using var s = Enter();
+        s.Run("wait 1.1", "tap ADWatchButton");
+        Assert.Equal(57, (int)Player.Diamond);
+        Assert.Equal(57, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.DiaDataName, 0));
+        Assert.Contains("MainScreen/Canvas/DiaText: 57", s.Run("wait 0.6", "show"));
     }
 }
