@@ -13,6 +13,7 @@ public static partial class Scenes {
     static readonly Dictionary<string, Action> builders = new Dictionary<string, Action> {
         ["Title"] = Title,
         ["Lobby"] = Lobby,
+        ["Tutorial"] = Tutorial,
     };
 
     public static bool Build(string name) {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -387,8 +388,6 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 tap = true;
             }
 
-            // This tag is pushed but no case below acts on it, so it is only removed from the
-            // text.
             if (text.Contains("[tutorialstart]"))
             {
                 scriptQueue.Push("[tutorialstart]");
@@ -421,6 +420,12 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
             {
                 if (LobbyManager.Instance != null)
                     LobbyManager.Instance.GameStart();
+            }
+
+            if (script == "[tutorialstart]")
+            {
+                GameParameter.Instance.StartGameWithTutorial = true;
+                SceneManager.LoadScene("Tutorial");
             }
         }
 

@@ -108,7 +108,7 @@ public class SettingPanel : MonoBehaviour
 
     public void OnTutorialClick()
     {
-
+        SceneManager.LoadScene("Tutorial");
     }
 
     public void OnCloudSaveClick()

@@ -381,3 +381,27 @@ public class LobbyScreenTests {
         Assert.Contains("MainScreen/Canvas/DiaText: 57", s.Run("wait 0.6", "show"));
     }
 }
+
+public class TutorialSceneTests {
+    [Fact]
+    public void TheSettingsOpenTheTutorialWhoseExitBoxLeadsBackToTheLobby() {
+        using var s = Lobby.Enter(setup: Lobby.PastStory);
+        Assert.Contains("scene: Tutorial", s.Run("press SettingPanel.Show", "press SettingPanel.OnTutorialClick", "wait 0.1", "show"));
+        Assert.Equal("Event", AudioManager.Instance.BGMAudio.clip.name);
+        Assert.Contains("ContentText: Leave the tutorial?", s.Run("press TutorialManager.OnCloseButtonClick", "show"));
+        Assert.DoesNotContain("ContentText", s.Run("key escape", "show"));
+        Assert.Contains("ContentText", s.Run("key escape", "show"));
+        Assert.Contains("scene: Lobby", s.Run("press TutorialManager.OnExitTutorial", "wait 0.1", "show"));
+    }
+
+    [Fact]
+    public void TheStorysTutorialLeadsOnIntoARun() {
+        using var s = Lobby.Enter(setup: Lobby.PastStory);
+        DialogueManager.Instance.RunScriptCode("[tutorialstart]");
+        s.Run("wait 0.1");
+        Assert.True(GameParameter.Instance.StartGameWithTutorial);
+        Assert.Contains("scene: Tutorial", s.Run("show"));
+        Assert.Contains("scene: Game", s.Run("press TutorialManager.OnCloseButtonClick", "press TutorialManager.OnExitTutorial", "wait 0.1", "show"));
+        Assert.False(GameParameter.Instance.StartGameWithTutorial);
+    }
+}
