@@ -15,9 +15,9 @@ public static class Lobby {
         return s;
     }
 
-    /// <summary>A save past the Lobby's story: the Entrance built, the starting partner chosen.</summary>
+    /// <summary>A save past the story and the first run's tutorial: the Entrance built, the starting partner chosen.</summary>
     public static void PastStory(GameParameter p) {
-        p.scenarioData.progress_number = 2;
+        p.scenarioData.progress_number = 8;
         p.playerData.BuildData |= 1;
         p.playerData.SetPetUsable(18);
         p.playerData.SelectedPetID = 19;
