@@ -66,6 +66,7 @@ public static partial class Scenes {
         play.fireBallManager.FireBallPrefab = Prefab<ProjectileScript>("FireBall", typeof(Rigidbody2D)).gameObject;
         Parts(play.fireBallManager, play.fireBallManager.transform);
         play.fireBallManager.spawnPosition.position = new Vector3(-2, 3.5f);
+        play.fireBallManager.speed = 100;
 
         var upgrades = Add<UpgradeDataManager>("UpgradeDataManager");
         upgrades.buildingBonus = new[] { 0, 0, 5, 20, 50 };
@@ -85,10 +86,10 @@ public static partial class Scenes {
         play.clearEffectPool.targetPrefab.ClearSFX = SFXType.ACTION_CELL_CLEARED;
         Parts(play.clearEffectPool.targetPrefab, play.clearEffectPool.targetPrefab.transform);
 
-        var close = Panels(ui);
+        var closes = Panels(ui, play);
         var controller = Add<UIController>("UIController");
         controller.MainGameUI = ui.gameObject;
-        close.onClick.AddPersistentListener(controller, "CloseUI");
+        foreach (var close in closes) close.onClick.AddPersistentListener(controller, "CloseUI");
     }
 
     // ---- the board ----
@@ -330,22 +331,47 @@ public static partial class Scenes {
 
     // ---- the panels ----
 
-    /// <summary>The panels; returns the explain panel's close button.</summary>
-    static Button Panels(GameUI ui) {
+    /// <summary>The panels and their buttons; returns the close buttons that UIController's CloseUI takes.</summary>
+    static Button[] Panels(GameUI ui, PlayManager play) {
         var canvas = ui.GetComponent<UI_CanvasCameraPair>().PairCanvas.transform;
         var dialog = PairPanel<ExplainPanel>("ExplainPanel", out ui.explainPanel);
         ui.explainPanel.TextWithImagePanel = Obj("TextWithImagePanel", dialog);
         Parts(ui.explainPanel, ui.explainPanel.TextWithImagePanel.transform, "ReplayButton");
         ui.explainPanel.ExplainText.transform.SetParent(dialog, false);
-        var close = Add<Button>("CloseButton", dialog);
+        var close = Button("CloseButton", dialog);
 
+        // Pause: resume, restart and to the lobby (each asks first), exit with save.
         dialog = PairPanel<PausePanel>("PausePanel", out ui.pausePanel);
         Parts(ui.pausePanel, dialog);
+        ui.pausePanel.ExitWithSaveButton.onClick.AddPersistentListener(play, "ExitWithSave");
+        Button("ResumeButton", dialog, ui.pausePanel, "Close");
+        Button("RestartButton", dialog, play, "GameRestart");
+        Button("LobbyButton", dialog, play, "ToLobby");
+
+        // Continue: a tap on the panel takes a second off; an ad or 10 gems revive.
         dialog = PairPanel<ContinuePanel>("ContinuePanel", out ui.continuePanel);
+        Button("TapArea", dialog, ui.continuePanel, "ReduceTimer");
         Parts(ui.continuePanel, dialog, "NomoreAd");
+        ui.continuePanel.ContinueByPotionButton.onClick.AddPersistentListener(ui.continuePanel, "OnRedPotionClick");
+        ui.continuePanel.ContinueByAD.onClick.AddPersistentListener(ui.continuePanel, "OnWatchAd");
+        ui.continuePanel.ContinueButton.onClick.AddPersistentListener(ui.continuePanel, "OnContinueButtonClick");
+
+        // The results: the run is over, so its menu restarts or leaves at once.
         dialog = PairPanel<GameOverPanel>("GameOverPanel", out ui.gameOverPanel);
-        ui.gameOverPanel.Dialog = dialog.gameObject;
-        Parts(ui.gameOverPanel, dialog, "NomoreAd");
+        var over = ui.gameOverPanel;
+        over.Dialog = dialog.gameObject;
+        over.GoldPanel = Obj("GoldPanel", dialog, false);
+        Parts(over, dialog, "NomoreAd", "AdsBonusGoldText");
+        over.EvaluationText.text = "NEW BEST!";
+        over.DoubleCoinButton.onClick.AddPersistentListener(over, "OnDoubleCoinAdWatch");
+        Button("RestartButton", over.MenuButtons.transform, play, "RunRestart", true);
+        Button("LobbyButton", over.MenuButtons.transform, play, "RunToLobby", true);
+        dialog = PairPanel<NewPartnerPanel>("NewPartnerPanel", out over.newPartnerPanel);
+        Parts(over.newPartnerPanel, dialog);
+        var closePartner = Button("CloseButton", dialog);
+        dialog = PairPanel<RatingUsPanel>("RatingUsPanel", out var rating);
+        Button("OKButton", dialog, rating, "OnOK");
+        Button("NoButton", dialog, rating, "OnNo");
 
         var levelUp = PairPanel<LevelUpPanel>("LevelUpPanel", out ui.levelUpPanel);
         Parts(ui.levelUpPanel, levelUp);
@@ -353,7 +379,7 @@ public static partial class Scenes {
         ui.levelUpPanel.SkillImages = Enumerable.Range(0, 5).Select(i => new Sprite { name = ((LevelUpSkillType)i).ToString() }).ToArray();
         ui.levelUpPanel.items = Enumerable.Range(0, 3).Select(i => {
             var item = Add<LevelUpItem>("LevelUpItem" + i, levelUp);
-            item.gameObject.AddComponent<SelectButton>();
+            item.gameObject.AddComponent<SelectButton>().GetComponent<Button>().onClick.AddPersistentListener(item, "OnClickItem");
             item.explainText = ui.levelUpPanel.ExplainText;
             Parts(item.GetComponent<SelectButton>(), item.transform);
             Parts(item, item.transform);
@@ -362,11 +388,34 @@ public static partial class Scenes {
         ui.levelUpPanel.absorbManaBuff = Add<AbsorbManaBuff>("AbsorbManaBuff", levelUp);
         ui.levelUpPanel.absorbManaBuff.Text = Add<TextMeshProUGUI>("Text", canvas, false);
         Parts(ui.levelUpPanel.absorbManaBuff, ui.levelUpPanel.absorbManaBuff.transform);
+        ui.levelUpPanel.ConfirmButton.onClick.AddPersistentListener(ui.levelUpPanel, "ConfirmSkill");
+        Button("RefreshButton", levelUp, ui.levelUpPanel, "OnRefreshSkill");
+        // Hard mode's bar: its icon explains the mode.
+        ui.HardModePanel.AddComponent<UI_HardmodeDescPanelController>();
+        var hardModeIcon = Button("HardModeIcon", ui.HardModePanel.transform);
+        var iconHandler = hardModeIcon.gameObject.AddComponent<HardModeIconClickHandler>();
+        (iconHandler.DesctionTextId, iconHandler.sprite) = ("UI_HARDMODE_DESC", new Sprite { name = "HardModeIcon" });
+        hardModeIcon.onClick.AddPersistentListener(iconHandler, "OnClick");
+
+        // Coins in a run: the coin button opens the exchange, gems for coins or an ad for coins (once).
+        Add<DialogPanelManager>("DialogPanelManager");
+        var exchange = Obj("ExchangeCoinPanel", canvas, false, typeof(Image), typeof(ExchangeCoinPanel)).GetComponent<ExchangeCoinPanel>();
+        (exchange.canvas, exchange.Dialog) = (canvas.GetComponent<Canvas>(), Obj("Dialog", exchange.transform, true, typeof(Image)));
+        Button("CoinShopButton", ui.CoinText.transform.parent, exchange, "Show");
+        Button("CloseButton", exchange.Dialog.transform, exchange, "Close");
+        var adItem = Button("ItemAD", exchange.Dialog.transform);
+        var purchase = adItem.gameObject.AddComponent<PurchaseCoinManager>();
+        adItem.onClick.AddPersistentListener(purchase, "OnWatchAd");
+        var items = Enumerable.Range(0, 3).Select(i => Button("Item" + (i + 1), exchange.Dialog.transform, purchase, "PurchaseCoin", i)).ToArray();
+        (exchange.Item1, exchange.Item2, exchange.Item3) = (items[0], items[1], items[2]);
+        (purchase.Item1, purchase.Item2, purchase.Item3, purchase.ItemAD) = (items[0], items[1], items[2], adItem);
 
         ui.bossAppearPanel = Add<BossAppearPanel>("BossAppearPanel", canvas, false);
         Parts(ui.bossAppearPanel, ui.bossAppearPanel.transform);
         ui.messageBoxPanel = Add<MessageBoxPanel>("MessageBoxPanel", canvas, false);
         Parts(ui.messageBoxPanel, ui.messageBoxPanel.transform);
+        Button("OKButton", ui.messageBoxPanel.transform, ui.messageBoxPanel, "OnOK");
+        Button("CancelButton", ui.messageBoxPanel.transform, ui.messageBoxPanel, "OnCancel");
 
         var combo = ui.specialComboPanel = Add<SpecialComboPanel>("SpecialComboPanel", canvas, false);
         combo.Combos = new[] {
@@ -377,7 +426,7 @@ public static partial class Scenes {
         combo.MonsterImages = Enumerable.Range(0, 4).Select(i => Add<Image>("MonsterImage" + i, combo.transform)).ToArray();
         combo.EffectTimes = new[] { 0.3f, 0.3f, 0.3f, 0.5f, 0.5f };
         Parts(combo, combo.transform);
-        return close;
+        return new[] { close, closePartner };
     }
 
     /// <summary>A panel that UIController opens and closes: the object holding the panel and its pair stays

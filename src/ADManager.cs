@@ -98,6 +98,7 @@ public class ADManager : Singleton<ADManager>
     public void HandleOnAdClosed(object sender, System.EventArgs args)
     {
         MonoBehaviour.print("HandleAdClosed event received");
+        AfterAdsShowing(ShowResult.Finished);
     }
     public void HandleOnAdLeavingApplication(object sender, System.EventArgs args)
     {

@@ -223,14 +223,11 @@ public class CellBehaviour : CellData
         var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
         // An overlay cell takes one damage instead of the piece changing, unless
-        // OnlyForDataChanging is set; the data is never written in that case.
-        if (ranodmItemCell != null)
+        // OnlyForDataChanging is set; then the data is written under it.
+        if (ranodmItemCell != null && OnlyForDataChanging == false)
         {
-            if (OnlyForDataChanging == false)
-            {
-                if (ranodmItemCell.IsActivated)
-                    ranodmItemCell.AddDamage(1);
-            }
+            if (ranodmItemCell.IsActivated)
+                ranodmItemCell.AddDamage(1);
         }
         else
         {

@@ -68,8 +68,7 @@ public class GameOverPanel : MonoBehaviour
             newHighScore = Singleton<PlayManager>.Instance.Score;
             Singleton<GameParameter>.Instance.playerData.HighScore = newHighScore;
 
-            // Only the band holding the new score is reported; scores from 100000 up to 200000
-            // report none.
+            // Only the band holding the new score is reported.
             if (newHighScore >= 1000 && newHighScore < 10000)
             {
                 SocialServiceManager.ReportAchievement(Achievements.BEGINNER);
@@ -86,6 +85,11 @@ public class GameOverPanel : MonoBehaviour
             }
 
             if (newHighScore >= 60000 && newHighScore < 100000)
+            {
+                SocialServiceManager.ReportAchievement(Achievements.EXPERT);
+            }
+
+            if (newHighScore >= 100000 && newHighScore < 200000)
             {
                 SocialServiceManager.ReportAchievement(Achievements.ELITE);
             }

@@ -16,6 +16,7 @@ public class GameParameter : Singleton<GameParameter> {
     public const string ShowCellTextName = "ShowCellTextName";
     public const string CoinDataName = "MKCoin";
     public const string HighScoreName = "MKHScore";
+    public const string HardModeScoreName = "MKHardScore";
     public const string DiaDataName = "MKDia";
     public const string JustInstalled = "JustInstalled";
     public const string BuildDataName = "MKBuildData";
@@ -161,6 +162,7 @@ public class GameParameter : Singleton<GameParameter> {
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(CoinDataName, playerData.Coin);
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(DiaDataName, playerData.Diamond);
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(HighScoreName, playerData.HighScore);
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(HardModeScoreName, playerData.HardModeScore);
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(BuildDataName, playerData.BuildData);
             for (int i = 0; i < playerData.OwnPetData.Length; i++) {
                 CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(PetDataName + "_" + i, playerData.OwnPetData[i]);
@@ -268,6 +270,7 @@ public class GameParameter : Singleton<GameParameter> {
         data.PlayerCurrentHP = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SavedPlayerCurrentHP", 0);
         data.AttackGageAmount = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SavedAttackGageAmount", 0);
         data.AttackBlock = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SavedAttackBlock", 0);
+        data.ShieldCreated = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("SavedShieldCreatedName", false);
         data.AdWatched = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("AdWatched", false);
         return true;
     }
@@ -293,6 +296,7 @@ public class GameParameter : Singleton<GameParameter> {
         {
             playerData.Coin = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(CoinDataName, 0);
             playerData.HighScore = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(HighScoreName, 0);
+            playerData.HardModeScore = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(HardModeScoreName, 0);
             playerData.Diamond = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(DiaDataName, 0);
             playerData.BuildData = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(BuildDataName, 0);
 

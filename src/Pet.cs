@@ -273,8 +273,9 @@ public class Pet : MonoBehaviour
 
         if (ComparePetID(PetType.ToolShopLady))
         {
-            // 마나 물약 판매 비용 +10
-            Singleton<PlayManager>.Instance.ItemManaPotionCost += 10;
+            // 마나 물약 판매 비용 +10 (a resumed run's saved cost holds it already)
+            if (!Singleton<GameParameter>.Instance.IsGameSaved)
+                Singleton<PlayManager>.Instance.ItemManaPotionCost += 10;
             // ToolShopLady raises both the potion's price and the mana it gives by 10.
             Singleton<UpgradeDataManager>.Instance.ManaPotionGenerationPoint += 10;
         }

@@ -147,8 +147,8 @@ public class PlayManager : Singleton<PlayManager>
         {
             score = value;
             Singleton<GameUI>.Instance.ScoreText.text = score.ToString("N0");
-            // The high-score check always compares with the normal-mode best, even on hard mode.
-            if (score > 0 && Singleton<GameParameter>.Instance.playerData.HighScore < score && !HighScoreRecorded)
+            // The high-score check compares with the best of the mode being played.
+            if (score > 0 && (Singleton<GameParameter>.Instance.HardModeStarted ? Singleton<GameParameter>.Instance.playerData.HardModeScore : Singleton<GameParameter>.Instance.playerData.HighScore) < score && !HighScoreRecorded)
             {
                 OnHightScore();
             }
@@ -384,7 +384,7 @@ public class PlayManager : Singleton<PlayManager>
 
         EarnedCoin = 0;
 
-        intruder.OnDead+=OnIntruderDead;
+        intruder.OnDead += (isBoss) => { if (OnIntruderDead != null) OnIntruderDead(isBoss); };
         intruder.OnNewIntruder += OnNewIntruder;
         intruder.CurrentIntruder.OnIntruderSkillActivate += OnIntruderSkillActivate;
 

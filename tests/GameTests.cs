@@ -5,14 +5,14 @@ using Xunit;
 public class GameTests {
     /// <summary>Starts a run from the Lobby's start button, with the partner the Lobby's story gives (or another)
     /// and the rooms built.</summary>
-    static Session StartRun(int pet = 19, int built = 1) {
-        var s = Lobby.Enter(setup: p => {
+    static Session StartRun(int pet = 19, int built = 1, bool hard = false, string path = null) {
+        var s = Lobby.Enter(path == null ? null : new Session(path), p => {
             Lobby.PastStory(p);
             p.playerData.BuildData = built;
             p.playerData.SetPetUsable(pet - 1);
             p.playerData.SelectedPetID = pet;
         });
-        s.Run("seed 1", "press LobbyManager.GameStart", "wait 1");
+        s.Run("seed 1", "press LobbyManager." + (hard ? "HardModeGameStart" : "GameStart"), "wait 1");
         return s;
     }
 
@@ -264,5 +264,249 @@ public class GameTests {
         Assert.Equal(5, Intruder.AttackGage.Count);
         Assert.Contains(true, blinks);
         Assert.Contains(false, blinks);
+    }
+
+    // ---- the run's other jobs ----
+
+    static PlayerData Player => GameParameter.Instance.playerData;
+
+    /// <summary>The intruder's next attack takes the last HP: the turn of a piece dropped on that cell ends the run.</summary>
+    static string Die(Session s, int cell, string wait = "wait 5") {
+        PlayManager.Instance.player.CurrentHP = 1;
+        Intruder.attackCoolTimeCount = 5;
+        Next(s, 1);
+        return s.Run("drag NextCell0 Cell" + cell, wait, "show");
+    }
+
+    [Fact]
+    public void SkillsTakeTheirManaOrGemsAndRaiseTheirCostsAndTooLittleUsesNothing() {
+        using var s = StartRun();
+        Board(8, 2, 10, 3);
+        Mana.SetMana(50);
+        Assert.Contains("DialogText: Not enough mana.", s.Run("press PlayManager.UseItemDestoyer", "show"));
+        s.Run("tap Cell8", "wait 2");
+        Assert.Equal((2, 50f), (Cell(8), Mana.Mana));
+        var shown = s.Run("press PlayManager.UseManaPotion", "wait 1", "show");         // 100 coins for 30 mana
+        Assert.Contains("TopUI/CoinText: 4,900", shown);
+        Assert.Contains("PotionButton/CostText: 200", shown);
+        Assert.Contains("InformationText: Tap a piece to destroy it.", s.Run("press PlayManager.UseItemDestoyer", "show"));
+        s.Run("tap Cell8", "wait 3");
+        Assert.Equal((0, 25f), (Cell(8), Mana.Mana));
+        Assert.Contains("InformationText: Tap a piece to upgrade it.", s.Run("press PlayManager.UseItemUpgrader", "show"));
+        shown = s.Run("tap Cell10", "wait 3", "show");
+        Assert.Equal(4, Cell(10));
+        Assert.Contains("TopUI/DiaText: 48", shown);
+        Assert.Contains("UpgraderButton/CostText: 4", shown);
+
+        Mana.SetMana(100);
+        var before = NextCellManager.Instance.GetCurrentData();
+        s.Run("press PlayManager.UseItemChangeCurrent", "wait 2");
+        Assert.NotEqual(before, NextCellManager.Instance.GetCurrentData());
+        Assert.Equal(55f, Mana.Mana);
+        Next(s, 1);
+        Turn(s, "drag NextCell0 Cell9");
+        Assert.Equal(1, Cell(9));
+        shown = s.Run("press PlayManager.UseItemUndo", "wait 1", "show");
+        Assert.Equal(0, Cell(9));
+        Assert.Equal(new[] { 1, 0 }, NextCellManager.Instance.GetCurrentData());
+        Assert.Equal(60f - 40f, Mana.Mana);                   // the turn's 5, less the undo's 40
+
+        Player.Diamond = 1;
+        Assert.Contains("DialogText: Not enough gems.", s.Run("press PlayManager.UseItemUpgrader", "show"));
+        s.Run("tap Cell10", "wait 1");
+        Assert.Equal(4, Cell(10));
+    }
+
+    [Fact]
+    public void GemItemsPayWhenMergedAndAFullBoardCostsHalfTheHp() {
+        using var s = StartRun();
+        RandomItemCellCreator.Instance.createChance = 1;
+        Next(s, 1);
+        Turn(s, "drag NextCell0 Cell9");
+        var item = Object.FindObjectsOfType<RandomItemCell>().Single();
+        var cell = item.transform.parent.GetComponent<CellBehaviour>();
+        var around = Enumerable.Range(0, 6).Select(d => cell.GetConnectedCell((CellDirection)d)).Where(c => c != null).ToList();
+        for (int i = 0; i < 19; i++) CellAt(i).SetCellData(0);
+        cell.SetCellData(1);
+        around[0].SetCellData(1);
+        Next(s, 1);
+        var shown = Turn(s, "drag NextCell0 " + around[1].name);
+        Assert.Equal(50 + item.amount, (int)Player.Diamond);
+        Assert.Contains($"TopUI/DiaText: {50 + item.amount}", shown);
+
+        RandomItemCellCreator.Instance.createChance = 0;
+        int[] colours = { 2, 3, 4, 3, 4, 2, 3, 4, 2, 3, 4, 2, 3, 4, 2, 3, 2, 3, 4 };   // no two neighbours alike
+        for (int i = 0; i < 18; i++) CellAt(i).SetCellData(colours[i]);
+        Next(s, colours[18]);
+        shown = s.Run("drag NextCell0 Cell18", "wait 1", "show");
+        Assert.Contains("NoMoreSpaceText/Text: NO MORE SPACE!", shown);
+        shown = Turn(s, "wait 0");
+        Assert.Contains("PlayerHP/HPText: 25 / 50", shown);
+        Assert.True(new[] { 9, 4, 5, 8, 10, 13, 14 }.All(c => Cell(c) == 0));   // the centre and its ring cleared
+        Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
+    }
+
+    [Fact]
+    public void AtHpZeroTheRunCountsDownContinuesOnceAndThenShowsItsResults() {
+        string path;
+        using (var s = StartRun()) {
+            path = s.DataPath;
+            PlayManager.Instance.Score = 1200;
+            int left = int.Parse(System.Text.RegularExpressions.Regex.Match(Die(s, 16), "ContinuePanel/Canvas/Dialog/TimeBarText: (\\d)").Groups[1].Value);
+            Assert.Contains($"TimeBarText: {left - 1}", s.Run("press ContinuePanel.ReduceTimer", "show"));
+            var shown = s.Run("press ContinuePanel.OnWatchAd", "wait 0.5", "press ContinuePanel.OnContinueButtonClick", "wait 1", "show");
+            Assert.Contains("PlayerHP/HPText: 40 / 50", shown);
+            Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
+
+            GameParameter.Instance.PlayCount = 5;
+            string log = Lobby.Logged(() => shown = Die(s, 18, "wait 10"));
+            Assert.Contains("GameOverPanel/Canvas/Dialog/ScoreText: 1,200", shown);
+            Assert.Contains("EvaluationText: NEW BEST!", shown);
+            Assert.Contains("TotalCoinText: 60", shown);                           // 1,200 × 0.05
+            Assert.Contains("NewPartnerPanel/Canvas/Dialog/PetNameText: Imp", shown);   // Imp asks for 1,000
+            Assert.Contains("Social.ReportProgress " + GPGSIds.achievement_beginner, log);
+            Assert.False(Session.Find<RatingUsPanel>().GetComponent<UI_CanvasCameraPair>().IsClosed());
+            Assert.Equal((1200, 5060), ((int)Player.HighScore, (int)Player.Coin));
+            shown = s.Run("press RatingUsPanel.OnNo", "press GameOverPanel.OnDoubleCoinAdWatch", "wait 0.5", "show");
+            Assert.Contains("AdsBonusGoldText: +60", shown);
+            Assert.Equal(5120, (int)Player.Coin);
+            Assert.False(GameParameter.Instance.IsGameSaved);
+        }
+        using (var s = StartRun(path: path)) {                      // or 10 gems
+            Die(s, 16);
+            s.Run("press ContinuePanel.OnRedPotionClick", "wait 1");
+            Assert.Equal((40, 40), ((int)Player.Diamond, PlayManager.Instance.player.CurrentHP));
+        }
+    }
+
+    static bool Open(string panel) => !GameHost.Find(panel).GetComponent<UI_CanvasCameraPair>().IsClosed();
+
+    [Fact]
+    public void PauseAsksBeforeRestartOrLobbyAndAnExitWithSaveResumesOnTheNextLaunch() {
+        string path, before;
+        int gauge;
+        using (var s = StartRun()) {
+            path = s.DataPath;
+            s.Run("pause");
+            Assert.True(Open("PausePanel"));
+            var play = PlayManager.Instance;
+            Assert.Contains("MessageBoxPanel/ContentText: If you quit now, this run will be lost. Quit anyway?", s.Run("press PlayManager.GameRestart", "show"));
+            s.Run("press MessageBoxPanel.OnCancel", "press PlayManager.GameRestart", "seed 1", "press MessageBoxPanel.OnOK", "wait 1");   // the interstitial, then the restart
+            Assert.NotSame(play, PlayManager.Instance);
+            Assert.Equal("Game", s.Run("show").Split('\n')[0][7..]);
+            s.Run("press PlayManager.OnPause", "press PlayManager.ToLobby", "press MessageBoxPanel.OnOK", "wait 1");
+            Assert.Contains("scene: Lobby", s.Run("show"));
+
+            s.Run("press LobbyManager.GameStart", "wait 1");
+            Board(8, 1, 10, 3);
+            Next(s, 2, 5);
+            Turn(s, "drag NextCell0 Cell9");
+            Mana.SetMana(70);
+            PlayManager.Instance.ItemManaPotionCost = 400;
+            PlayManager.Instance.bossSkillManager.SilenceSkill(1 << 2, 10);
+            WeaponGuardManager.Instance.CreateShield();
+            before = s.Run("show");
+            gauge = Intruder.AttackGage.Count;
+            Assert.Contains("MessageBoxPanel/ContentText: Save and go back to the lobby?", s.Run("press PlayManager.OnPause", "press PlayManager.ExitWithSave", "show"));
+            Assert.Contains("scene: Lobby", s.Run("press MessageBoxPanel.OnOK", "wait 1", "show"));
+            Assert.True(GameParameter.Instance.IsGameSaved);
+        }
+        using (var s = Lobby.Enter(new Session(path))) {
+            var shown = s.Run("press LobbyManager.GameStart", "wait 1", "show");
+            foreach (var line in before.Split('\n').Where(l => l.StartsWith("Cells/") || l.StartsWith("NextCellManager/") || l.Contains("Text: ") && !l.Contains("AttackTimer") || l.Contains("ManaGage")))
+                Assert.Contains(line, shown);
+            Assert.Equal(gauge, Intruder.AttackGage.Count);
+            Assert.True(GameUI.Instance.SkillButtons[2].IsLock);
+            Assert.True(WeaponGuardManager.Instance.ShieldCreated);
+        }
+    }
+
+    [Fact]
+    public void HardModeDrainsManaLevelsUpWithItsSkillsAndKeepsItsOwnBest() {
+        string path;
+        using (var s = StartRun(built: 1 | 1 << 4, hard: true)) {
+            path = s.DataPath;
+            Assert.Equal(40, Pet.petID);
+            Assert.True(GameUI.Instance.HardModePanel.activeSelf && !GameUI.Instance.SkillPanel.activeSelf);
+            Assert.Contains("Level up to unlock skills.", s.Run("press HardModeIconClickHandler.OnClick", "show"));
+            s.Run("press UIController.CloseUI", "press PlayManager.OnPause", "press PlayManager.ExitWithSave");
+            Assert.False(GameUI.Instance.messageBoxPanel.gameObject.activeSelf);        // no exit with save
+            s.Run("press PausePanel.Close");
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell0");
+            Assert.Equal(95f, Mana.Mana);                          // 5 a turn
+
+            Intruder.CurrentLevel = 5;                             // the boss falls: a level-up
+            Intruder.CurrentHP = 1;
+            Board(8, 1, 10, 1);
+            Next(s, 1);
+            var shown = Turn(s, "drag NextCell0 Cell9");
+            Assert.Contains("LevelUpPanel/Canvas/Dialog/RefreshSkillCostText: 10", shown);
+            Assert.Contains("RefreshSkillCostText: 20", s.Run("press LevelUpPanel.OnRefreshSkill", "show"));
+            Assert.Equal(50 - 10, (int)Player.Diamond);
+            var panel = GameUI.Instance.levelUpPanel;
+            while (!panel.items.Any(i => i.type == LevelUpSkillType.AbsorbManaBuff)) s.Run("press LevelUpPanel.OnRefreshSkill");
+            var absorb = panel.items.First(i => i.type == LevelUpSkillType.AbsorbManaBuff);
+            Assert.Contains("ExplainText: Mana drain Each defeated intruder gives 20 mana. Ends when a boss falls.", s.Run($"press {absorb.name}.OnClickItem", "show"));
+            s.Run("press LevelUpPanel.ConfirmSkill", "wait 1");
+            Assert.True(GameUI.Instance.BuffList.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>().enabled);
+
+            Intruder.CurrentHP = 1;
+            Mana.SetMana(30);
+            Board(3, 1, 4, 1);
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell5");
+            Assert.True(Mana.Mana >= 30 + 20 - 5, "mana " + Mana.Mana);
+
+            Mana.SetMana(3);                                       // mana gone: the run ends
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell18");
+            s.Run("wait 10");
+            Assert.Equal(PlayManager.Instance.Score, (int)Player.HardModeScore);
+        }
+        using (var s = StartRun(built: 1 | 1 << 4, hard: true, path: path)) {
+            int best = Player.HardModeScore;
+            Assert.True(best > 0);
+            Assert.Contains($"TopUI/HighScoreText: {best:N0}", s.Run("show"));
+            Player.HighScore = 0;                                  // a normal best below the hard one
+            PlayManager.Instance.Score = 1;
+            Assert.Contains($"TopUI/HighScoreText: {best:N0}", s.Run("show"));
+        }
+    }
+
+    [Fact]
+    public void GemsOrAnAdBuyCoinsInARun() {
+        using var s = StartRun();
+        var shown = s.Run("press ExchangeCoinPanel.Show", "wait 1", "press PurchaseCoinManager.PurchaseCoin 0", "wait 1", "show");
+        Assert.Contains("TopUI/CoinText: 6,000", shown);
+        Assert.Contains("TopUI/DiaText: 40", shown);
+        Assert.Contains("TopUI/CoinText: 6,000", s.Run("press PurchaseCoinManager.PurchaseCoin 1", "wait 1", "show"));   // 50 gems: too few
+        Assert.Contains("TopUI/CoinText: 8,000", s.Run("press PurchaseCoinManager.OnWatchAd", "wait 1", "show"));
+        Assert.False(GameObject.Find("ItemAD"));
+        Assert.Equal((8000, 40), (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.CoinDataName, 0), CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.DiaDataName, 0)));
+    }
+
+    [Fact]
+    public void UndoRestoresUnderIceAResumedToolShopLadyKeepsHerPriceAndEachBandIsReported() {
+        string path;
+        using (var s = StartRun(8)) {
+            path = s.DataPath;
+            Assert.Contains("PotionButton/CostText: 110", s.Run("show"));
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
+            PlayManager.Instance.bossSkillManager.CreateCell(BossSkillType.IceCell, CellAt(9));
+            Mana.SetMana(100);
+            s.Run("press PlayManager.UseItemUndo", "wait 1");
+            Assert.Equal(0, Cell(9));
+            s.Run("press PlayManager.OnPause", "press PlayManager.ExitWithSave", "press MessageBoxPanel.OnOK", "wait 1");
+        }
+        using (var s = StartRun(8, path: path))
+            Assert.Contains("PotionButton/CostText: 110", s.Run("show"));
+        using (var s = StartRun()) {
+            PlayManager.Instance.Score = 80000;
+            var log = Lobby.Logged(() => Die(s, 16, "wait 14"));
+            Assert.Contains("Social.ReportProgress " + GPGSIds.achievement_expert, log);
+            Assert.DoesNotContain(GPGSIds.achievement_elite, log);
+        }
     }
 }
