@@ -89,6 +89,48 @@ public static partial class Scenes {
         var controller = Add<UIController>("UIController");
         controller.MainGameUI = ui.gameObject;
         close.onClick.AddPersistentListener(controller, "CloseUI");
+        FirstRunTutorial(ui, canvas);
+    }
+
+    // ---- the first run's tutorial ----
+
+    /// <summary>The tutorial's events, in child order at the progress numbers after the Lobby's story (2 and
+    /// 3 there): each waits for its moment, plays its dialogue and opens its page of the guide panel.</summary>
+    static void FirstRunTutorial(GameUI ui, Transform canvas) {
+        Add<DialogueTextDataManager>("DialogueTextDataManager");
+        var guide = Screen<UI_TutorialGuidePanel>("TutorialGuidePanel", "TutorialGuidePanel");
+        guide.TitleText = Label("TitleText", Dialog(guide), "");
+        guide.DescriptionText = Label("DescriptionText", Dialog(guide), "");
+        guide.TutorialPages = Enumerable.Range(0, 5).Select(i => Obj("Page" + i, Dialog(guide), true, typeof(Image))).ToArray();
+        guide.TutorialTitleTextID = Enumerable.Range(0, 5).Select(i => "UI_TUTORIAL_TITLE_" + i).ToArray();
+        guide.TutorialDescTextID = Enumerable.Range(0, 5).Select(i => "UI_TUTORIAL_DESC_" + i).ToArray();
+        for (int i = 0; i < 5; i++) Button("PageButton" + i, Dialog(guide), guide, "Show", i);
+        Button("CloseButton", Dialog(guide), UIController(), "CloseUI");
+        var skills = Add<UI_SkillDescPanelController>("SkillDesc", guide.TutorialPages[3].transform);
+        (skills.InitDescTextId, skills.SkillDescIds) = ("UI_SKILL_DESC_INIT", Enumerable.Range(0, 5).Select(i => "UI_SKILL_DESC_" + i).ToArray());
+        skills.SkillButtons = Enumerable.Range(0, 5).Select(i => Button("SkillDescButton" + i, skills.transform, skills, "OnButtonClick", i)).ToArray();
+        skills.DescPanels = Enumerable.Range(0, 5).Select(i => Obj("DescPanel" + i, skills.transform, true, typeof(Image))).ToArray();
+        (skills.InfoTextObj, skills.ButtonGuideObj) = (Obj("InfoText", skills.transform), Obj("ButtonGuide", skills.transform));
+        skills.DescText = Label("DescText", skills.transform, "");
+        Add<UI_HardmodeDescPanelController>("HardmodeDesc", guide.TutorialPages[4].transform);
+        var rotateGuide = Obj("RotateButtonGuide", ui.BottomUI, true, typeof(Image), typeof(GuideBox)).GetComponent<GuideBox>();
+        (rotateGuide.boxImage, rotateGuide.IsTwinkle) = (rotateGuide.GetComponent<Image>(), true);
+
+        var events = Add<GameEventManager>("GameEventManager");
+        events.dlManager = Dialogue();
+        var steps = new (string name, string story, Type checker)[] {
+            ("TutorialStart", "START", null), ("FirstPut", "FIRST_PUT", typeof(TutorialStartCheckerOnFirstPutting)), ("TwoBlock", "TWO_BLOCK", typeof(TutorialCheckOnTwoBlock)),
+            ("AttackGauge", "ATTACK_GAUGE", typeof(TutorialCheckOnAttackGageFull)), ("Empty5", "EMPTY_5", typeof(TutorialCheckOnEmptyBlockLeft5)), ("Hardmode", "HARDMODE", typeof(TutorialCheckOnHardMode)),
+        };
+        for (int i = 0; i < steps.Length; i++) {
+            var step = Add<GameEventData>(steps[i].name + "Event", events.transform);
+            (step.eventId, step.EventID, step.RequireProgressNumber) = (steps[i].name, "EVENT_TUTORIAL_" + steps[i].story, i + 2);
+            if (steps[i].checker != null) step.StartStateChecker = (BaseTutorialStartStateChecker)step.gameObject.AddComponent(steps[i].checker);
+            if (i == 0) continue;
+            var page = Add<GuidePanelController>(steps[i].name + "Guide", canvas);
+            (page.TutorialPageIndex, step.EventProgressor) = (i - 1, page);
+        }
+        Add<GuiderController>("RotateGuider", events.transform.GetChild(2)).Guider = rotateGuide.gameObject;
     }
 
     // ---- the board ----

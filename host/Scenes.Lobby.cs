@@ -142,21 +142,7 @@ public static partial class Scenes {
             room.GetComponent<GameObjectClick>().OnClick.AddPersistentListener(cell, "ShowBuildingDescription");
         }
 
-        // The dialogue: one box, its marker, the background and the talk sound.
-        var dialogue = Screen<DialogueManager>("DialogueManager", "Dialogue");
-        dialogue.Background = Dialog(dialogue).GetComponent<Image>();
-        dialogue.DefaultColor = new Color(0, 0, 0, 0.5f);
-        var box = Obj("DialogueBox", Dialog(dialogue), false, typeof(Image), typeof(DialogPanelBehaviour)).GetComponent<DialogPanelBehaviour>();
-        box.characterImage = Add<Image>("CharacterImage", box.transform);
-        box.nameText = Label("NameText", Obj("NamePanel", box.transform, true, typeof(Image)).transform, "");
-        box.dialogText = Label("DialogText", box.transform, "");
-        box.Marker = Add<DialogueMarker>("Marker", box.transform);
-        box.Marker.gameObject.AddComponent<Image>();
-        box.Marker.markerSprites = Enum.GetNames(typeof(DialogueMarkerType)).Select(n => new Sprite { name = n }).ToArray();
-        dialogue.DialogueBox = new[] { box.gameObject };
-        dialogue.skipButton = Button("SkipButton", Dialog(dialogue), active: false);
-        dialogue.talkSoundFX = Obj("TalkSound", dialogue.transform, true, typeof(AudioSource), typeof(VolumeController)).GetComponent<AudioSource>();
-        dialogue.talkSoundFX.clip = new AudioClip { name = "Talk" };
+        var dialogue = Dialogue();
 
         var explain = Screen<ExplainPanel>("ExplainPanel", "ExplainPanel");
         explain.ExplainText = Label("ExplainText", Dialog(explain), "");
@@ -309,6 +295,25 @@ public static partial class Scenes {
         UIController().ExitPair = exit.GetComponent<UI_CanvasCameraPair>();
         Button("OKButton", Dialog(exit), exit, "OnExitGame");
         Button("CancelButton", Dialog(exit), UIController(), "CloseUI");
+    }
+
+    /// <summary>The story's dialogue: one box, its marker, the background and the talk sound.</summary>
+    static DialogueManager Dialogue() {
+        var dialogue = Screen<DialogueManager>("DialogueManager", "Dialogue");
+        dialogue.Background = Dialog(dialogue).GetComponent<Image>();
+        dialogue.DefaultColor = new Color(0, 0, 0, 0.5f);
+        var box = Obj("DialogueBox", Dialog(dialogue), false, typeof(Image), typeof(DialogPanelBehaviour)).GetComponent<DialogPanelBehaviour>();
+        box.characterImage = Add<Image>("CharacterImage", box.transform);
+        box.nameText = Label("NameText", Obj("NamePanel", box.transform, true, typeof(Image)).transform, "");
+        box.dialogText = Label("DialogText", box.transform, "");
+        box.Marker = Add<DialogueMarker>("Marker", box.transform);
+        box.Marker.gameObject.AddComponent<Image>();
+        box.Marker.markerSprites = Enum.GetNames(typeof(DialogueMarkerType)).Select(n => new Sprite { name = n }).ToArray();
+        dialogue.DialogueBox = new[] { box.gameObject };
+        dialogue.skipButton = Button("SkipButton", Dialog(dialogue), active: false);
+        dialogue.talkSoundFX = Obj("TalkSound", dialogue.transform, true, typeof(AudioSource), typeof(VolumeController)).GetComponent<AudioSource>();
+        dialogue.talkSoundFX.clip = new AudioClip { name = "Talk" };
+        return dialogue;
     }
 
     /// <summary>The scene's UIController, made once.</summary>

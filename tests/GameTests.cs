@@ -266,3 +266,71 @@ public class GameTests {
         Assert.Contains(false, blinks);
     }
 }
+
+public class TutorialEventTests {
+    static CellBehaviour CellAt(int index) => PlayManager.Instance.Cells.transform.GetChild(index).GetComponent<CellBehaviour>();
+    static bool GuideOpen => !UI_TutorialGuidePanel.Instance.pair.IsClosed();
+    static int SavedProgress => CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0);
+
+    static Session Run(int progress, bool hardMode = false) {
+        var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.scenarioData.progress_number = progress; p.playerData.BuildData |= 1 << 4; });
+        s.Run("seed 1", hardMode ? "press LobbyManager.HardModeGameStart" : "press LobbyManager.GameStart", "wait 1");
+        return s;
+    }
+
+    [Fact]
+    public void TheFirstRunsTutorialPlaysEachEventAtItsMomentAndSavesItsProgress() {
+        using var s = Run(2);
+        Assert.Contains("DialogText: ", s.Run("wait 3", "show"));
+        Lobby.TalkThrough(s);                                  // its last bubble opens the tutorial
+        Assert.Contains("scene: Tutorial", s.Run("show"));
+        s.Run("press TutorialManager.OnCloseButtonClick", "press TutorialManager.OnExitTutorial", "wait 2");
+        Assert.Contains("DialogText: Nicely placed, Master.", s.Run("tap DialogueBox", "show"));   // the first piece
+        Lobby.TalkThrough(s);
+        Assert.Contains("TutorialGuidePanel/Canvas/Dialog/TitleText: ", s.Run("show"));
+        Assert.True(UI_TutorialGuidePanel.Instance.TutorialPages[0].activeSelf);
+        s.Run("press UI_TutorialGuidePanel.Show 2");            // pages through
+        Assert.True(UI_TutorialGuidePanel.Instance.TutorialPages[2].activeSelf);
+        s.Run("tap TutorialGuidePanel/Canvas/Dialog/CloseButton");
+        Assert.Equal(4, SavedProgress);
+
+        NextCellManager.Instance.ClearCurrent();                // the first pair
+        NextCellManager.Instance.GenerateNextCell(new[] { 1, 2 });
+        s.Run("wait 1");
+        Lobby.TalkThrough(s);
+        Assert.True(GameObject.Find("RotateButtonGuide").activeSelf);
+        s.Run("tap TutorialGuidePanel/Canvas/Dialog/CloseButton");
+
+        PlayManager.Instance.intruder.AttackGage.SetAttackGage(5);   // a full attack gauge
+        s.Run("wait 1");
+        Lobby.TalkThrough(s);
+        Assert.True(GuideOpen);
+        s.Run("tap TutorialGuidePanel/Canvas/Dialog/CloseButton");
+        Assert.Equal(6, SavedProgress);
+
+        for (int i = 0; i < 14; i++) if (CellAt(i).cellData == 0) CellAt(i).SetCellData(i % 2 == 0 ? 4 : 5);
+        NextCellManager.Instance.ClearCurrent();                // five or fewer cells left
+        NextCellManager.Instance.GenerateNextCell(new[] { 1, 0 });
+        s.Run("wait 1");
+        Lobby.TalkThrough(s);
+        Assert.Contains("SkillDesc/DescText: ", s.Run("press UI_SkillDescPanelController.OnButtonClick 1", "show"));
+        s.Run("tap TutorialGuidePanel/Canvas/Dialog/CloseButton");
+        Assert.Equal(7, SavedProgress);
+    }
+
+    [Fact]
+    public void TheHardModeTutorialPlaysOnceAndALaterRunHasNone() {
+        using (var s = Run(7, hardMode: true)) {
+            Assert.True(DialogueManager.Instance.IsDialogActivate);
+            Lobby.TalkThrough(s);
+            Assert.True(UI_TutorialGuidePanel.Instance.TutorialPages[4].activeSelf);
+            s.Run("tap TutorialGuidePanel/Canvas/Dialog/CloseButton");
+            Assert.Equal(8, SavedProgress);
+        }
+        using (var s = Run(8)) {
+            s.Run("drag NextCell0 Cell0", "wait 4");
+            Assert.False(DialogueManager.Instance.IsDialogActivate);
+            Assert.False(GuideOpen);
+        }
+    }
+}

@@ -27,7 +27,7 @@ public static class Lobby {
     /// <summary>Taps through the dialogue on screen, closing the new-pet panel where it comes up.</summary>
     public static void TalkThrough(Session s) {
         for (int i = 0; i < 60 && GameObject.Find("DialogueBox") != null; i++) {
-            if (!PetAcquisitionPanel.Instance.pair.IsClosed()) s.Run("tap PetAcquisitionPanel/Canvas/Dialog/CloseButton");
+            if (PetAcquisitionPanel.Instance != null && !PetAcquisitionPanel.Instance.pair.IsClosed()) s.Run("tap PetAcquisitionPanel/Canvas/Dialog/CloseButton");
             s.Run("wait 4", "tap DialogueBox");
         }
     }
