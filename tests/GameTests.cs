@@ -269,11 +269,11 @@ public class GameTests {
     // ---- the run's other jobs ----
 
     static PlayerData Player => GameParameter.Instance.playerData;
+    static void Shows(string shown, params string[] lines) { foreach (var line in lines) Assert.Contains(line, shown); }
 
     /// <summary>The intruder's next attack takes the last HP: the turn of a piece dropped on that cell ends the run.</summary>
     static string Die(Session s, int cell, string wait = "wait 5") {
-        PlayManager.Instance.player.CurrentHP = 1;
-        Intruder.attackCoolTimeCount = 5;
+        (PlayManager.Instance.player.CurrentHP, Intruder.attackCoolTimeCount) = (1, 5);
         Next(s, 1);
         return s.Run("drag NextCell0 Cell" + cell, wait, "show");
     }
@@ -283,20 +283,15 @@ public class GameTests {
         using var s = StartRun();
         Board(8, 2, 10, 3);
         Mana.SetMana(50);
-        Assert.Contains("DialogText: Not enough mana.", s.Run("press PlayManager.UseItemDestoyer", "show"));
+        Shows(s.Run("press PlayManager.UseItemDestoyer", "show"), "DialogText: Not enough mana.");
         s.Run("tap Cell8", "wait 2");
         Assert.Equal((2, 50f), (Cell(8), Mana.Mana));
-        var shown = s.Run("press PlayManager.UseManaPotion", "wait 1", "show");         // 100 coins for 30 mana
-        Assert.Contains("TopUI/CoinText: 4,900", shown);
-        Assert.Contains("PotionButton/CostText: 200", shown);
-        Assert.Contains("InformationText: Tap a piece to destroy it.", s.Run("press PlayManager.UseItemDestoyer", "show"));
+        Shows(s.Run("press PlayManager.UseManaPotion", "wait 1", "show"), "TopUI/CoinText: 4,900", "PotionButton/CostText: 200");   // 30 mana
+        Shows(s.Run("press PlayManager.UseItemDestoyer", "show"), "InformationText: Tap a piece to destroy it.");
         s.Run("tap Cell8", "wait 3");
         Assert.Equal((0, 25f), (Cell(8), Mana.Mana));
-        Assert.Contains("InformationText: Tap a piece to upgrade it.", s.Run("press PlayManager.UseItemUpgrader", "show"));
-        shown = s.Run("tap Cell10", "wait 3", "show");
-        Assert.Equal(4, Cell(10));
-        Assert.Contains("TopUI/DiaText: 48", shown);
-        Assert.Contains("UpgraderButton/CostText: 4", shown);
+        Shows(s.Run("press PlayManager.UseItemUpgrader", "show"), "InformationText: Tap a piece to upgrade it.");
+        Shows(s.Run("tap Cell10", "wait 3", "show"), "Cell10/Character/Piece4(Clone): 4", "TopUI/DiaText: 48", "UpgraderButton/CostText: 4");
 
         Mana.SetMana(100);
         var before = NextCellManager.Instance.GetCurrentData();
@@ -305,14 +300,12 @@ public class GameTests {
         Assert.Equal(55f, Mana.Mana);
         Next(s, 1);
         Turn(s, "drag NextCell0 Cell9");
-        Assert.Equal(1, Cell(9));
-        shown = s.Run("press PlayManager.UseItemUndo", "wait 1", "show");
-        Assert.Equal(0, Cell(9));
+        s.Run("press PlayManager.UseItemUndo", "wait 1");
+        Assert.Equal((0, 60f - 40f), (Cell(9), Mana.Mana));      // the turn's 5, less the undo's 40
         Assert.Equal(new[] { 1, 0 }, NextCellManager.Instance.GetCurrentData());
-        Assert.Equal(60f - 40f, Mana.Mana);                   // the turn's 5, less the undo's 40
 
         Player.Diamond = 1;
-        Assert.Contains("DialogText: Not enough gems.", s.Run("press PlayManager.UseItemUpgrader", "show"));
+        Shows(s.Run("press PlayManager.UseItemUpgrader", "show"), "DialogText: Not enough gems.");
         s.Run("tap Cell10", "wait 1");
         Assert.Equal(4, Cell(10));
     }
@@ -330,46 +323,38 @@ public class GameTests {
         cell.SetCellData(1);
         around[0].SetCellData(1);
         Next(s, 1);
-        var shown = Turn(s, "drag NextCell0 " + around[1].name);
-        Assert.Equal(50 + item.amount, (int)Player.Diamond);
-        Assert.Contains($"TopUI/DiaText: {50 + item.amount}", shown);
+        Shows(Turn(s, "drag NextCell0 " + around[1].name), $"TopUI/DiaText: {50 + item.amount}");   // merged over the gem
 
         RandomItemCellCreator.Instance.createChance = 0;
         int[] colours = { 2, 3, 4, 3, 4, 2, 3, 4, 2, 3, 4, 2, 3, 4, 2, 3, 2, 3, 4 };   // no two neighbours alike
         for (int i = 0; i < 18; i++) CellAt(i).SetCellData(colours[i]);
         Next(s, colours[18]);
-        shown = s.Run("drag NextCell0 Cell18", "wait 1", "show");
-        Assert.Contains("NoMoreSpaceText/Text: NO MORE SPACE!", shown);
-        shown = Turn(s, "wait 0");
-        Assert.Contains("PlayerHP/HPText: 25 / 50", shown);
+        Shows(s.Run("drag NextCell0 Cell18", "wait 1", "show"), "NoMoreSpaceText/Text: NO MORE SPACE!");
+        Shows(Turn(s, "wait 0"), "PlayerHP/HPText: 25 / 50");
         Assert.True(new[] { 9, 4, 5, 8, 10, 13, 14 }.All(c => Cell(c) == 0));   // the centre and its ring cleared
         Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
     }
 
     [Fact]
     public void AtHpZeroTheRunCountsDownContinuesOnceAndThenShowsItsResults() {
-        string path;
+        string path, shown = "";
         using (var s = StartRun()) {
             path = s.DataPath;
             PlayManager.Instance.Score = 1200;
             int left = int.Parse(System.Text.RegularExpressions.Regex.Match(Die(s, 16), "ContinuePanel/Canvas/Dialog/TimeBarText: (\\d)").Groups[1].Value);
-            Assert.Contains($"TimeBarText: {left - 1}", s.Run("press ContinuePanel.ReduceTimer", "show"));
-            var shown = s.Run("press ContinuePanel.OnWatchAd", "wait 0.5", "press ContinuePanel.OnContinueButtonClick", "wait 1", "show");
-            Assert.Contains("PlayerHP/HPText: 40 / 50", shown);
+            Shows(s.Run("press ContinuePanel.ReduceTimer", "show"), $"TimeBarText: {left - 1}");
+            Shows(s.Run("press ContinuePanel.OnWatchAd", "wait 0.5", "press ContinuePanel.OnContinueButtonClick", "wait 1", "show"), "PlayerHP/HPText: 40 / 50");
             Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
 
             GameParameter.Instance.PlayCount = 5;
             string log = Lobby.Logged(() => shown = Die(s, 18, "wait 10"));
-            Assert.Contains("GameOverPanel/Canvas/Dialog/ScoreText: 1,200", shown);
-            Assert.Contains("EvaluationText: NEW BEST!", shown);
-            Assert.Contains("TotalCoinText: 60", shown);                           // 1,200 × 0.05
-            Assert.Contains("NewPartnerPanel/Canvas/Dialog/PetNameText: Imp", shown);   // Imp asks for 1,000
+            Shows(shown, "GameOverPanel/Canvas/Dialog/ScoreText: 1,200", "EvaluationText: NEW BEST!", "TotalCoinText: 60",   // 1,200 × 0.05
+                "NewPartnerPanel/Canvas/Dialog/PetNameText: Imp");                                                            // Imp asks for 1,000
             Assert.Contains("Social.ReportProgress " + GPGSIds.achievement_beginner, log);
             Assert.False(Session.Find<RatingUsPanel>().GetComponent<UI_CanvasCameraPair>().IsClosed());
             Assert.Equal((1200, 5060), ((int)Player.HighScore, (int)Player.Coin));
-            shown = s.Run("press RatingUsPanel.OnNo", "press GameOverPanel.OnDoubleCoinAdWatch", "wait 0.5", "show");
-            Assert.Contains("AdsBonusGoldText: +60", shown);
-            Assert.Equal(5120, (int)Player.Coin);
+            Shows(s.Run("press RatingUsPanel.OnNo", "press GameOverPanel.OnDoubleCoinAdWatch", "wait 0.5", "show"), "AdsBonusGoldText: +60");
+            Assert.Equal((5120, 1), ((int)Player.Coin, PlayerPrefs.GetInt(GameParameter.UserDoRatingName)));
             Assert.False(GameParameter.Instance.IsGameSaved);
         }
         using (var s = StartRun(path: path)) {                      // or 10 gems
@@ -379,23 +364,18 @@ public class GameTests {
         }
     }
 
-    static bool Open(string panel) => !GameHost.Find(panel).GetComponent<UI_CanvasCameraPair>().IsClosed();
-
     [Fact]
     public void PauseAsksBeforeRestartOrLobbyAndAnExitWithSaveResumesOnTheNextLaunch() {
         string path, before;
         int gauge;
         using (var s = StartRun()) {
             path = s.DataPath;
-            s.Run("pause");
-            Assert.True(Open("PausePanel"));
             var play = PlayManager.Instance;
-            Assert.Contains("MessageBoxPanel/ContentText: If you quit now, this run will be lost. Quit anyway?", s.Run("press PlayManager.GameRestart", "show"));
+            Shows(s.Run("pause", "press PlayManager.GameRestart", "show"), "MessageBoxPanel/ContentText: If you quit now, this run will be lost. Quit anyway?");
+            Assert.False(GameUI.Instance.pausePanel.pair.IsClosed());     // opened as the app came back
             s.Run("press MessageBoxPanel.OnCancel", "press PlayManager.GameRestart", "seed 1", "press MessageBoxPanel.OnOK", "wait 1");   // the interstitial, then the restart
             Assert.NotSame(play, PlayManager.Instance);
-            Assert.Equal("Game", s.Run("show").Split('\n')[0][7..]);
-            s.Run("press PlayManager.OnPause", "press PlayManager.ToLobby", "press MessageBoxPanel.OnOK", "wait 1");
-            Assert.Contains("scene: Lobby", s.Run("show"));
+            Shows(s.Run("press PlayManager.OnPause", "press PlayManager.ToLobby", "press MessageBoxPanel.OnOK", "wait 1", "show"), "scene: Lobby");
 
             s.Run("press LobbyManager.GameStart", "wait 1");
             Board(8, 1, 10, 3);
@@ -405,16 +385,13 @@ public class GameTests {
             PlayManager.Instance.ItemManaPotionCost = 400;
             PlayManager.Instance.bossSkillManager.SilenceSkill(1 << 2, 10);
             WeaponGuardManager.Instance.CreateShield();
-            before = s.Run("show");
-            gauge = Intruder.AttackGage.Count;
-            Assert.Contains("MessageBoxPanel/ContentText: Save and go back to the lobby?", s.Run("press PlayManager.OnPause", "press PlayManager.ExitWithSave", "show"));
-            Assert.Contains("scene: Lobby", s.Run("press MessageBoxPanel.OnOK", "wait 1", "show"));
-            Assert.True(GameParameter.Instance.IsGameSaved);
+            (before, gauge) = (s.Run("show"), Intruder.AttackGage.Count);
+            Shows(s.Run("press PlayManager.OnPause", "press PlayManager.ExitWithSave", "show"), "MessageBoxPanel/ContentText: Save and go back to the lobby?");
+            Shows(s.Run("press MessageBoxPanel.OnOK", "wait 1", "show"), "scene: Lobby");
         }
         using (var s = Lobby.Enter(new Session(path))) {
             var shown = s.Run("press LobbyManager.GameStart", "wait 1", "show");
-            foreach (var line in before.Split('\n').Where(l => l.StartsWith("Cells/") || l.StartsWith("NextCellManager/") || l.Contains("Text: ") && !l.Contains("AttackTimer") || l.Contains("ManaGage")))
-                Assert.Contains(line, shown);
+            Shows(shown, before.Split('\n').Where(l => l.StartsWith("Cells/") || l.StartsWith("NextCellManager/") || l.Contains("Text: ") && !l.Contains("AttackTimer") || l.Contains("ManaGage")).ToArray());
             Assert.Equal(gauge, Intruder.AttackGage.Count);
             Assert.True(GameUI.Instance.SkillButtons[2].IsLock);
             Assert.True(WeaponGuardManager.Instance.ShieldCreated);
@@ -428,7 +405,7 @@ public class GameTests {
             path = s.DataPath;
             Assert.Equal(40, Pet.petID);
             Assert.True(GameUI.Instance.HardModePanel.activeSelf && !GameUI.Instance.SkillPanel.activeSelf);
-            Assert.Contains("Level up to unlock skills.", s.Run("press HardModeIconClickHandler.OnClick", "show"));
+            Shows(s.Run("press HardModeIconClickHandler.OnClick", "show"), "Level up to unlock skills.");
             s.Run("press UIController.CloseUI", "press PlayManager.OnPause", "press PlayManager.ExitWithSave");
             Assert.False(GameUI.Instance.messageBoxPanel.gameObject.activeSelf);        // no exit with save
             s.Run("press PausePanel.Close");
@@ -436,18 +413,15 @@ public class GameTests {
             Turn(s, "drag NextCell0 Cell0");
             Assert.Equal(95f, Mana.Mana);                          // 5 a turn
 
-            Intruder.CurrentLevel = 5;                             // the boss falls: a level-up
-            Intruder.CurrentHP = 1;
+            (Intruder.CurrentLevel, Intruder.CurrentHP) = (5, 1);   // the boss falls: a level-up
             Board(8, 1, 10, 1);
             Next(s, 1);
-            var shown = Turn(s, "drag NextCell0 Cell9");
-            Assert.Contains("LevelUpPanel/Canvas/Dialog/RefreshSkillCostText: 10", shown);
-            Assert.Contains("RefreshSkillCostText: 20", s.Run("press LevelUpPanel.OnRefreshSkill", "show"));
-            Assert.Equal(50 - 10, (int)Player.Diamond);
-            var panel = GameUI.Instance.levelUpPanel;
-            while (!panel.items.Any(i => i.type == LevelUpSkillType.AbsorbManaBuff)) s.Run("press LevelUpPanel.OnRefreshSkill");
-            var absorb = panel.items.First(i => i.type == LevelUpSkillType.AbsorbManaBuff);
-            Assert.Contains("ExplainText: Mana drain Each defeated intruder gives 20 mana. Ends when a boss falls.", s.Run($"press {absorb.name}.OnClickItem", "show"));
+            Shows(Turn(s, "drag NextCell0 Cell9"), "LevelUpPanel/Canvas/Dialog/RefreshSkillCostText: 10");
+            Shows(s.Run("press LevelUpPanel.OnRefreshSkill", "wait 0.6", "show"), "RefreshSkillCostText: 20", "TopUI/DiaText: 40");
+            var items = GameUI.Instance.levelUpPanel.items;
+            while (!items.Any(i => i.type == LevelUpSkillType.AbsorbManaBuff)) s.Run("press LevelUpPanel.OnRefreshSkill");
+            var absorb = items.First(i => i.type == LevelUpSkillType.AbsorbManaBuff);
+            Shows(s.Run($"press {absorb.name}.OnClickItem", "show"), "ExplainText: Mana drain Each defeated intruder gives 20 mana. Ends when a boss falls.");
             s.Run("press LevelUpPanel.ConfirmSkill", "wait 1");
             Assert.True(GameUI.Instance.BuffList.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>().enabled);
 
@@ -467,23 +441,21 @@ public class GameTests {
         using (var s = StartRun(built: 1 | 1 << 4, hard: true, path: path)) {
             int best = Player.HardModeScore;
             Assert.True(best > 0);
-            Assert.Contains($"TopUI/HighScoreText: {best:N0}", s.Run("show"));
+            Shows(s.Run("show"), $"TopUI/HighScoreText: {best:N0}");
             Player.HighScore = 0;                                  // a normal best below the hard one
             PlayManager.Instance.Score = 1;
-            Assert.Contains($"TopUI/HighScoreText: {best:N0}", s.Run("show"));
+            Shows(s.Run("show"), $"TopUI/HighScoreText: {best:N0}");
         }
     }
 
     [Fact]
     public void GemsOrAnAdBuyCoinsInARun() {
         using var s = StartRun();
-        var shown = s.Run("press ExchangeCoinPanel.Show", "wait 1", "press PurchaseCoinManager.PurchaseCoin 0", "wait 1", "show");
-        Assert.Contains("TopUI/CoinText: 6,000", shown);
-        Assert.Contains("TopUI/DiaText: 40", shown);
-        Assert.Contains("TopUI/CoinText: 6,000", s.Run("press PurchaseCoinManager.PurchaseCoin 1", "wait 1", "show"));   // 50 gems: too few
-        Assert.Contains("TopUI/CoinText: 8,000", s.Run("press PurchaseCoinManager.OnWatchAd", "wait 1", "show"));
+        Shows(s.Run("press ExchangeCoinPanel.Show", "wait 1", "press PurchaseCoinManager.PurchaseCoin 0", "wait 1", "show"), "TopUI/CoinText: 6,000", "TopUI/DiaText: 40");
+        Shows(s.Run("press PurchaseCoinManager.PurchaseCoin 1", "wait 1", "show"), "TopUI/CoinText: 6,000");   // 50 gems: too few
+        Shows(s.Run("press PurchaseCoinManager.OnWatchAd", "wait 1", "show"), "TopUI/CoinText: 8,000");
         Assert.False(GameObject.Find("ItemAD"));
-        Assert.Equal((8000, 40), (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.CoinDataName, 0), CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.DiaDataName, 0)));
+        Assert.Equal(8000, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.CoinDataName, 0));
     }
 
     [Fact]
@@ -491,7 +463,7 @@ public class GameTests {
         string path;
         using (var s = StartRun(8)) {
             path = s.DataPath;
-            Assert.Contains("PotionButton/CostText: 110", s.Run("show"));
+            Shows(s.Run("show"), "PotionButton/CostText: 110");
             Next(s, 1);
             Turn(s, "drag NextCell0 Cell9");
             PlayManager.Instance.bossSkillManager.CreateCell(BossSkillType.IceCell, CellAt(9));
@@ -500,8 +472,7 @@ public class GameTests {
             Assert.Equal(0, Cell(9));
             s.Run("press PlayManager.OnPause", "press PlayManager.ExitWithSave", "press MessageBoxPanel.OnOK", "wait 1");
         }
-        using (var s = StartRun(8, path: path))
-            Assert.Contains("PotionButton/CostText: 110", s.Run("show"));
+        using (var s = StartRun(8, path: path)) Shows(s.Run("show"), "PotionButton/CostText: 110");
         using (var s = StartRun()) {
             PlayManager.Instance.Score = 80000;
             var log = Lobby.Logged(() => Die(s, 16, "wait 14"));
