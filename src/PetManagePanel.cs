@@ -141,10 +141,7 @@ public class PetManagePanel : Singleton<PetManagePanel> {
 			}
 		}
 
-		// The empty text is only hidden here, never shown again if the count drops to 0.
-		if (count > 0) {
-			NoPetText.gameObject.SetActive (false);
-		}
+		NoPetText.gameObject.SetActive (count == 0);
 		
 		if (count >= 10) {
 			SocialServiceManager.ReportAchievement (Achievements.PET_COLLECTOR);

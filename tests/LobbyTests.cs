@@ -308,6 +308,7 @@ public class LobbyScreenTests {
         Assert.Equal(("Choose", "Partner"), (shown[0].SelectText.text, shown[1].SelectText.text));
         s.Run("tap MonsterSideFilter");
         Assert.Empty(panel.PetGridList.GetComponentsInChildren<PetItem>());
+        Assert.Contains("PetManagePanel/Canvas/Dialog/NoPetText: No pet", s.Run("show"));
     }
 
     [Fact]
