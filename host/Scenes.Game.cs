@@ -24,11 +24,9 @@ public static partial class Scenes {
         camera.GetComponent<ProCamera2DShake>().ShakePresets.AddRange(new[] { "PlayerHit", "LargeExplosion" }.Select(n => new ShakePreset { name = n }));
         Add<EventSystem>("EventSystem");
 
-        var sprites = Add<SpriteData>("SpriteData");
+        var sprites = DataManagers();
         sprites.CellSpritedata = Enumerable.Range(0, 8).Select(i => new Sprite { name = "Cell" + i }).ToArray();
         sprites.CellCharacters = Enumerable.Range(1, 7).Select(Piece).ToArray();
-        Add<TextDataManager>("TextDataManager");
-        Add<PetDataManager>("PetDataManager");
 
         // The cells, the next piece and the HUD start before PlayManager, as the script execution order had it.
         var cells = Board();
@@ -98,7 +96,6 @@ public static partial class Scenes {
     /// <summary>The tutorial's events, in child order at the progress numbers after the Lobby's story (2 and
     /// 3 there): each waits for its moment, plays its dialogue and opens its page of the guide panel.</summary>
     static void FirstRunTutorial(GameUI ui, Transform canvas) {
-        Add<DialogueTextDataManager>("DialogueTextDataManager");
         var guide = Screen<UI_TutorialGuidePanel>("TutorialGuidePanel", "TutorialGuidePanel");
         guide.TitleText = Label("TitleText", Dialog(guide), "");
         guide.DescriptionText = Label("DescriptionText", Dialog(guide), "");
@@ -470,17 +467,10 @@ public static partial class Scenes {
         return new[] { close, closePartner };
     }
 
-    /// <summary>A panel that UIController opens and closes: the object holding the panel and its pair stays
-    /// active, with a child Canvas (the pair's canvas, whose first child is the dialog) and a child Camera.</summary>
+    /// <summary>A screen that UIController opens and closes (see Screen); returns its dialog.</summary>
     static Transform PairPanel<T>(string key, out T panel) where T : Component {
-        var go = Obj(key, null, true, typeof(UI_CanvasCameraPair), typeof(T));
-        var pair = go.GetComponent<UI_CanvasCameraPair>();
-        pair.PairKey = key;
-        pair.PairCanvas = Add<Canvas>("Canvas", go.transform);
-        pair.PairCanvas.renderMode = RenderMode.ScreenSpaceCamera;
-        pair.PairCamera = Add<Camera>("Camera", go.transform);
-        panel = go.GetComponent<T>();
-        return Obj("Dialog", pair.PairCanvas.transform, true, typeof(Image)).transform;
+        panel = Screen<T>(key, key);
+        return Dialog(panel);
     }
 
     // ---- building blocks of this scene ----

@@ -40,11 +40,12 @@ public static partial class Scenes {
 
     static Transform Dialog(Component screen) => screen.GetComponent<UI_CanvasCameraPair>().PairCanvas.transform.GetChild(0);
 
-    static void DataManagers() {
+    /// <summary>The data managers that read the game's data; returns the sprites' holder.</summary>
+    static SpriteData DataManagers() {
         Add<TextDataManager>("TextDataManager");
         Add<PetDataManager>("PetDataManager");
         Add<DialogueTextDataManager>("DialogueTextDataManager");
-        Add<SpriteData>("SpriteData");
+        return Add<SpriteData>("SpriteData");
     }
 
     // ---- Lobby ----
