@@ -58,12 +58,19 @@ public class GameHost {
 
     static float Num(string s) => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : throw new HostError("not a number: " + s);
 
-    /// <summary>The active object of that name, or the active instance of a component type of that name.</summary>
+    /// <summary>The active object of that name, or the active instance of a component type of that name;
+    /// NAME#N is the N-th of them (from 1, in scene order).</summary>
     public static GameObject Find(string name) {
-        var go = Engine.ActiveObjects().FirstOrDefault(o => o.name == name || Path(o) == name);
-        if (go != null) return go;
-        go = Engine.ActiveObjects().FirstOrDefault(o => o.GetComponents<Component>().Any(c => c.GetType().Name == name));
-        return go ?? throw new HostError("no active object " + name);
+        var (plain, nth) = Nth(name);
+        var found = Engine.ActiveObjects().Where(o => o.name == plain || Path(o) == plain).ToList();
+        if (found.Count == 0) found = Engine.ActiveObjects().Where(o => o.GetComponents<Component>().Any(c => c.GetType().Name == plain)).ToList();
+        return found.ElementAtOrDefault(nth - 1) ?? throw new HostError("no active object " + name);
+    }
+
+    /// <summary>NAME#N split into the name and N; a name without # is the first.</summary>
+    static (string name, int nth) Nth(string name) {
+        int hash = name.LastIndexOf('#');
+        return hash > 0 && int.TryParse(name.Substring(hash + 1), out var n) && n > 0 ? (name.Substring(0, hash), n) : (name, 1);
     }
 
     static string Path(GameObject go) => go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
@@ -71,7 +78,8 @@ public class GameHost {
     void Press(string target, string arg) {
         int dot = target.LastIndexOf('.');
         if (dot < 0) throw new HostError("press takes OBJECT.Method");
-        string obj = target.Substring(0, dot), method = target.Substring(dot + 1);
+        var (obj, nth) = Nth(target.Substring(0, dot));
+        string method = target.Substring(dot + 1);
         foreach (var go in Engine.ActiveObjects().ToList()) {
             foreach (var sel in go.GetComponents<Selectable>()) {
                 UnityEventBase ev = sel is Button b ? b.onClick : sel is Toggle t ? t.onValueChanged : null;
@@ -81,6 +89,7 @@ public class GameHost {
                     var targetGo = call.target is Component c ? c.gameObject : call.target as GameObject;
                     if (targetGo.name != obj && call.target.GetType().Name != obj) continue;
                     if (arg != null && !string.Equals(Convert.ToString(call.argument, CultureInfo.InvariantCulture), arg, StringComparison.OrdinalIgnoreCase)) continue;
+                    if (--nth > 0) break;
                     Click(go);
                     return;
                 }
@@ -144,12 +153,12 @@ public class GameHost {
     /// <summary>Marks a filled image that shows a value with no text beside it (a gauge); show prints its fill.</summary>
     public static void Gauge(Image image) { gauges.RemoveWhere(g => !g); gauges.Add(image); }
 
-    /// <summary>The scene's name and every active text and gauge on screen, by object path.</summary>
+    /// <summary>The scene's name and every active text (not faded out) and gauge on screen, by object path.</summary>
     void Show() {
         output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         foreach (var go in Engine.ActiveObjects())
             foreach (var g in go.GetComponents<Graphic>())
-                if (g.enabled && g.GetType().GetProperty("text")?.GetValue(g) is string s && s.Length > 0)
+                if (g.enabled && g.color.a > 0 && g.GetType().GetProperty("text")?.GetValue(g) is string s && s.Length > 0)
                     output.WriteLine(Path(go) + ": " + s.Replace("\n", " "));
                 else if (g is Image image && gauges.Contains(image))
                     output.WriteLine(Path(go) + ": " + Math.Round(image.fillAmount * 100) + "%");

@@ -124,6 +124,7 @@ public static partial class Scenes {
             var step = Add<GameEventData>(steps[i].name + "Event", events.transform);
             (step.eventId, step.EventID, step.RequireProgressNumber) = (steps[i].name, "EVENT_TUTORIAL_" + steps[i].story, i + 2);
             if (steps[i].checker != null) step.StartStateChecker = (BaseTutorialStartStateChecker)step.gameObject.AddComponent(steps[i].checker);
+            step.IsProgressingOnRun = steps[i].checker == null;   // a lesson that waits for its moment counts once it is over
             if (i == 0) continue;
             var page = Add<GuidePanelController>(steps[i].name + "Guide", canvas);
             (page.TutorialPageIndex, step.EventProgressor) = (i - 1, page);
@@ -233,13 +234,13 @@ public static partial class Scenes {
         ui.SkillPanel = Obj("SkillPanel", ui.BottomUI);
         ui.HardModePanel = Obj("HardModePanel", ui.BottomUI, false);
         ui.SkillButtons = new[] { "Potion", "Fireball", "Change", "Undo", "Upgrader" }.Select(skill => {
-            var button = Add<UI_SkillButton>(skill + "Button", ui.SkillPanel.transform);
+            var button = Obj(skill + "Button", ui.SkillPanel.transform, true, typeof(Image), typeof(UI_SkillButton)).GetComponent<UI_SkillButton>();
             Parts(button, button.transform, "LockerImage");
             button.LockText = Label("LockText", button.LockerImage.transform, "");
             return button;
         }).ToArray();
-        Add<Button>("RotateLeftButton", ui.BottomUI).onClick.AddPersistentListener(next, "Rotate", false);
-        Add<Button>("RotateRightButton", ui.BottomUI).onClick.AddPersistentListener(next, "Rotate", true);
+        Button("RotateLeftButton", ui.BottomUI, next, "Rotate", false);
+        Button("RotateRightButton", ui.BottomUI, next, "Rotate", true);
         Parts(ui, canvas, "ComboText", "LowHPWarningScreenImage", "LowHPWarningHPBG");
         return ui;
     }
@@ -425,7 +426,8 @@ public static partial class Scenes {
             return item;
         }).ToArray();
         ui.levelUpPanel.absorbManaBuff = Add<AbsorbManaBuff>("AbsorbManaBuff", levelUp);
-        ui.levelUpPanel.absorbManaBuff.Text = Add<TextMeshProUGUI>("Text", canvas, false);
+        ui.levelUpPanel.absorbManaBuff.Text = Add<TextMeshProUGUI>("AbsorbManaText", canvas, false);
+        ui.levelUpPanel.absorbManaBuff.Text.text = "+20 MANA";
         Parts(ui.levelUpPanel.absorbManaBuff, ui.levelUpPanel.absorbManaBuff.transform);
         ui.levelUpPanel.ConfirmButton.onClick.AddPersistentListener(ui.levelUpPanel, "ConfirmSkill");
         Button("RefreshButton", levelUp, ui.levelUpPanel, "OnRefreshSkill");
@@ -437,7 +439,7 @@ public static partial class Scenes {
 
         // Coins in a run: the coin button opens the exchange, gems for coins or an ad for coins (once).
         Add<DialogPanelManager>("DialogPanelManager");
-        var exchange = Obj("ExchangeCoinPanel", canvas, false, typeof(Image), typeof(ExchangeCoinPanel)).GetComponent<ExchangeCoinPanel>();
+        var exchange = FullScreen(Obj("ExchangeCoinPanel", canvas, false, typeof(Image), typeof(ExchangeCoinPanel))).GetComponent<ExchangeCoinPanel>();
         (exchange.canvas, exchange.Dialog) = (canvas.GetComponent<Canvas>(), Obj("Dialog", exchange.transform, true, typeof(Image)));
         Button("CoinShopButton", ui.CoinText.transform.parent, exchange, "Show");
         Button("CloseButton", exchange.Dialog.transform, exchange, "Close");

@@ -33,12 +33,19 @@ public static partial class Scenes {
         var pair = root.GetComponent<UI_CanvasCameraPair>() ?? root.AddComponent<UI_CanvasCameraPair>();
         pair.PairKey = key;
         pair.PairCanvas = onCanvas ? root.GetComponent<Canvas>() : Obj("Canvas", root.transform, true, typeof(Canvas), typeof(GraphicRaycaster)).GetComponent<Canvas>();
-        Obj("Dialog", pair.PairCanvas.transform, true, typeof(Image));
+        FullScreen(Obj("Dialog", pair.PairCanvas.transform, true, typeof(Image)));
         pair.PairCamera = Add<Camera>("Camera", root.transform);
         return root.GetComponent<T>();
     }
 
     static Transform Dialog(Component screen) => screen.GetComponent<UI_CanvasCameraPair>().PairCanvas.transform.GetChild(0);
+
+    /// <summary>A screen's or panel's background, stretched over its canvas: while it shows, it is in front of the world.</summary>
+    static GameObject FullScreen(GameObject background) {
+        var rect = (RectTransform)background.transform;
+        (rect.anchorMin, rect.anchorMax) = (Vector2.zero, Vector2.one);
+        return background;
+    }
 
     /// <summary>The data managers that read the game's data; returns the sprites' holder.</summary>
     static SpriteData DataManagers() {
@@ -286,7 +293,7 @@ public static partial class Scenes {
         settings.loadingPanel.CloseButton = Button("CloseButton", settings.loadingPanel.transform, settings.loadingPanel.gameObject, "SetActive", false, active: false);
         (settings.loadingPanel.SaveIcon, settings.loadingPanel.LoadIcon) = (new Sprite { name = "Save" }, new Sprite { name = "Load" });
 
-        var credit = Obj("CreditPanel", null, false, typeof(Image), typeof(CreditPanel)).GetComponent<CreditPanel>();
+        var credit = FullScreen(Obj("CreditPanel", null, false, typeof(Image), typeof(CreditPanel))).GetComponent<CreditPanel>();
         (credit.canvas, credit.Dialog) = (mainCanvas, Obj("Dialog", credit.transform, true, typeof(Image)));
         credit.CloseButton = Button("CloseButton", credit.Dialog.transform, credit, "Close");
         Label("CreditText", credit.Dialog.transform, "Hex Dungeon");
@@ -302,6 +309,7 @@ public static partial class Scenes {
     static DialogueManager Dialogue() {
         var dialogue = Screen<DialogueManager>("DialogueManager", "Dialogue");
         dialogue.Background = Dialog(dialogue).GetComponent<Image>();
+        dialogue.GetComponent<UI_CanvasCameraPair>().IsCannotBack = true;
         dialogue.DefaultColor = new Color(0, 0, 0, 0.5f);
         var box = Obj("DialogueBox", Dialog(dialogue), false, typeof(Image), typeof(DialogPanelBehaviour)).GetComponent<DialogPanelBehaviour>();
         box.characterImage = Add<Image>("CharacterImage", box.transform);

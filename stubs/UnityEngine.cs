@@ -388,14 +388,14 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>As Unity's serializer does, a serialized UnityEvent, array or list is never left null.</summary>
+        /// <summary>As Unity's serializer does, a serialized UnityEvent, array, list or Gradient is never left null.</summary>
         static void Serialize(MonoBehaviour b) {
             for (var t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(b) != null) continue;
                     var ft = f.FieldType;
                     if (ft.IsArray) f.SetValue(b, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract))
+                    else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || ft == typeof(Gradient) || (typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract))
                         f.SetValue(b, Activator.CreateInstance(ft));
                 }
         }

@@ -76,10 +76,11 @@ public class GameTests {
         Assert.Equal(0, Cell(9));
         Assert.Equal(1, (int)NextCellManager.Instance.NextCells[0].cellData);
 
-        var shown = s.Run("drag NextCell0 Cell9", "wait 4.2", "show");    // 1s merge into 2, 2s into 3, 3s into 4
+        Assert.Contains("ComboText: 3COMBO!", s.Run("drag NextCell0 Cell9", "wait 2", "show"));   // 1s merge into 2, 2s into 3, 3s into 4
+        var shown = s.Run("wait 2.2", "show");
         Assert.Equal(4, Cell(9));
         Assert.True(new[] { 8, 10, 4, 5, 13, 14 }.All(c => Cell(c) == 0));
-        Assert.Contains("ComboText: 3COMBO!", shown);
+        Assert.DoesNotContain("COMBO!", shown);                                                  // faded out
         Assert.Contains("SpecialComboPanel/ComboTitle: TRIPLE CHAIN", shown);
         shown = s.Run("wait 1.5", "show");
         Assert.Contains("GreatText(Clone): GREAT!", shown);
@@ -264,6 +265,36 @@ public class GameTests {
         Assert.Equal(5, Intruder.AttackGage.Count);
         Assert.Contains(true, blinks);
         Assert.Contains(false, blinks);
+    }
+
+    [Fact]
+    public void APanelInFrontOfTheWorldKeepsTapsAndDragsFromIt() {
+        using (var s = StartRun()) {
+            Next(s, 1);
+            s.Run("press PlayManager.OnPause", "drag NextCell0 Cell13", "wait 1");
+            Assert.Equal(0, Cell(13));
+            s.Run("press PausePanel.Close", "drag NextCell0 Cell13", "wait 1");
+            Assert.Equal(1, Cell(13));
+        }
+        using (var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.playerData.BuildData = 3; }))
+            Shows(s.Run("tap Room0", "tap Room1", "show"), "ExplainText: " + TextDataManager.Instance.GetText("UI_BUILDING_EXPLAIN_0").Replace("\n", " "));
+    }
+
+    [Fact]
+    public void ASevenOnTheBoardCyclesItsEdgeColourWithoutAnError() {
+        using var s = StartRun();
+        Board(9, 7);
+        Assert.DoesNotContain("Exception", Lobby.Logged(() => s.Run("wait 1")));
+    }
+
+    [Fact]
+    public void AKillUnderTheAbsorbBuffShowsWhatItGave() {
+        using var s = StartRun();
+        GameUI.Instance.levelUpPanel.absorbManaBuff.StartBuff();
+        Intruder.CurrentHP = 1;
+        Board(8, 1, 10, 1);
+        Next(s, 1);
+        Shows(s.Run("drag NextCell0 Cell9", "wait 3", "show"), "AbsorbManaText: +20 MANA");
     }
 
     // ---- the run's other jobs ----
@@ -487,9 +518,9 @@ public class TutorialEventTests {
     static bool GuideOpen => !UI_TutorialGuidePanel.Instance.pair.IsClosed();
     static int SavedProgress => CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0);
 
-    static Session Run(int progress, bool hardMode = false) {
+    static Session Run(int progress) {
         var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.scenarioData.progress_number = progress; p.playerData.BuildData |= 1 << 4; });
-        s.Run("seed 1", hardMode ? "press LobbyManager.HardModeGameStart" : "press LobbyManager.GameStart", "wait 1");
+        s.Run("seed 1", "press LobbyManager.GameStart", "wait 1");
         return s;
     }
 
@@ -501,6 +532,7 @@ public class TutorialEventTests {
         Assert.Contains("scene: Tutorial", s.Run("show"));
         s.Run("press TutorialManager.OnCloseButtonClick", "press TutorialManager.OnExitTutorial", "wait 2");
         Assert.Contains("DialogText: Nicely placed, Master.", s.Run("tap DialogueBox", "show"));   // the first piece
+        s.Run("key escape");                                     // Back leaves the story going on
         Lobby.TalkThrough(s);
         Assert.Contains("TutorialGuidePanel/Canvas/Dialog/TitleText: ", s.Run("show"));
         Assert.True(UI_TutorialGuidePanel.Instance.TutorialPages[0].activeSelf);
@@ -534,8 +566,9 @@ public class TutorialEventTests {
     }
 
     [Fact]
-    public void TheHardModeTutorialPlaysOnceAndALaterRunHasNone() {
-        using (var s = Run(7, hardMode: true)) {
+    public void TheHardModeTutorialWaitsForAHardModeRunPlaysOnceAndALaterRunHasNone() {
+        using (var s = Run(7)) {
+            s.Run("press PlayManager.OnPause", "press PlayManager.ToLobby", "press MessageBoxPanel.OnOK", "wait 1", "press LobbyManager.HardModeGameStart", "wait 1");
             Assert.True(DialogueManager.Instance.IsDialogActivate);
             Lobby.TalkThrough(s);
             Assert.True(UI_TutorialGuidePanel.Instance.TutorialPages[4].activeSelf);

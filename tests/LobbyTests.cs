@@ -100,6 +100,15 @@ public class LobbyTests {
     }
 
     [Fact]
+    public void TheBackKeyLeavesTheStoryGoingOn() {
+        using var s = Lobby.Enter();
+        s.Run("tap DialogueBox", "key escape");
+        Assert.True(DialogueManager.Instance.IsDialogActivate);
+        Lobby.TalkThrough(s);
+        Assert.True(GameObject.Find("BuildListButton").transform.Find("GuideBox").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void BuildingTheEntranceEndsTheGuideBringsThePartnerAndIsKept() {
         string path;
         using (var s = Lobby.Enter()) {
