@@ -139,8 +139,9 @@ public class BossSkillManager : MonoBehaviour
         // Clamping keeps at least 1 mana generation left: with generation 5 and amount 10 the
         // reduction is 4, leaving 1. If generation is below 2 the upper bound falls under the
         // lower bound.
-        ReducedManaAmount = Mathf.Clamp(amount, 1f, Singleton<ManaSystem>.Instance.ManaGeneration - 1f);
-        Singleton<ManaSystem>.Instance.ManaGeneration -= ReducedManaAmount;
+        float reduced = Mathf.Clamp(amount, 1f, Singleton<ManaSystem>.Instance.ManaGeneration - 1f);
+        ReducedManaAmount += reduced;
+        Singleton<ManaSystem>.Instance.ManaGeneration -= reduced;
         Singleton<ManaSystem>.Instance.ManaGageImage.color = Color.yellow;
         ShowEmoticon(EmoticonType.Mana, 3f);
         SadnessEffect.Play();
@@ -159,9 +160,8 @@ public class BossSkillManager : MonoBehaviour
 
     public void RecoverManaGeneration()
     {
-        // Restores the initial generation rather than adding ReducedManaAmount back, so any other
-        // change to generation is also undone.
-        Singleton<ManaSystem>.Instance.ManaGeneration = Singleton<ManaSystem>.Instance.InitManaGeneration;
+        // Gives back what the drain took, so the partner's own generation stays.
+        Singleton<ManaSystem>.Instance.ManaGeneration += ReducedManaAmount;
         Singleton<ManaSystem>.Instance.ManaGageImage.color = Color.white;
         ReducedManaAmount = 0f;
     }

@@ -252,8 +252,8 @@ public class GameOverPanel : MonoBehaviour
             Singleton<GameParameter>.Instance.SaveValues();
 
             AdsBonusGoldText.gameObject.SetActive(true);
-            // Shows the same total as the counter, which the addition above matches.
-            AdsBonusGoldText.text = "+" + TotalCoinText.text;
+            // Shows the coins the addition above gave, whatever the counter has reached.
+            AdsBonusGoldText.text = "+" + total_coin.ToString("N0");
 
         }
         else if (result == ShowResult.Skipped)

@@ -181,16 +181,13 @@ public class PlayManager : Singleton<PlayManager>
         set {
             int bfCoin = this.EarnedCoin;
             EarnedCoin = value;
-            // Only an increase plays the gain effect, and only when the new total is above zero. A
-            // decrease or no change updates the text directly.
-            if (bfCoin < EarnCoin)
+            // Only an increase to a total above zero plays the gain effect. Any other change
+            // updates the text directly.
+            if (bfCoin < EarnCoin && EarnedCoin > 0)
             {
-                if (EarnedCoin > 0)
-                {
-                    if (OnGoldEarn != null)
-                        OnGoldEarn();
-                    StartCoroutine(EarnedCoinValueChangeAni(bfCoin, 0.5f));
-                }
+                if (OnGoldEarn != null)
+                    OnGoldEarn();
+                StartCoroutine(EarnedCoinValueChangeAni(bfCoin, 0.5f));
             }
             else
                 Singleton<GameUI>.Instance.EarnCoinText.text = EarnedCoin.ToString("N0");
@@ -600,7 +597,9 @@ public class PlayManager : Singleton<PlayManager>
 
         cells.Clear();
 
-        Merging = false;
+        // A 7 stays merging: StartCellMerge goes on to its round clear, which ends the merge.
+        if (value < 7)
+            Merging = false;
     }
 
     int GetScoring(int dataCount)
@@ -698,9 +697,7 @@ public class PlayManager : Singleton<PlayManager>
             Score += addScore;
             LastAddedScore = addScore;
 
-            StartCoroutine(StartCellMergeAnimation(matchList, target, addScore, false));
-            while (Merging)
-                yield return new WaitForEndOfFrame();
+            yield return StartCoroutine(StartCellMergeAnimation(matchList, target, addScore, false));
             if(addScore > 0)
                 Singleton<GameUI>.Instance.ShowDamageText(addScore.ToString(), target.transform.position, 0f, 0.2f);
 

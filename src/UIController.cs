@@ -338,10 +338,13 @@ public class UIController : Singleton<UIController>
 	private void Update()
 	{
 
-        // Escape with no screens open opens the exit screen; otherwise it acts as back.
+        // Escape closes the top dialog panel first; with no screens open it opens the exit
+        // screen; otherwise it acts as back.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-         if (uiStack.Count<1)
+         if (Singleton<DialogPanelManager>.Instance != null && Singleton<DialogPanelManager>.Instance.IsPanelShowing)
+             Singleton<DialogPanelManager>.Instance.panelStack.Peek().Close();
+         else if (uiStack.Count<1)
              {
              if (ExitPair != null)
                     AddUI(ExitPair);

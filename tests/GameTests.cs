@@ -104,6 +104,16 @@ public class GameTests {
     }
 
     [Fact]
+    public void ASevensClearSummonsItsMonsterInItsOwnTurn() {
+        using var s = StartRun();
+        Board(8, 7, 10, 7, 4, 1, 5, 2);
+        Next(s, 7);
+        var shown = Turn(s, "drag NextCell0 Cell9");
+        Assert.True(new[] { 8, 9, 10, 4, 5 }.All(c => Cell(c) == 0));
+        Assert.Contains($"Intruder/HPText: {180 - PlayManager.Instance.Score} / 180", shown);
+    }
+
+    [Fact]
     public void MergesHitTheIntruderWhoseAttacksTakeHpUnlessTheShieldBlocks() {
         using var s = StartRun();
         var guards = WeaponGuardManager.Instance;
@@ -234,6 +244,26 @@ public class GameTests {
             Turn(s, "drag NextCell0 Cell9");
             Assert.Equal(20 + 4, (int)PlayManager.Instance.EarnCoin);
         }
+    }
+
+    [Fact]
+    public void AKillUndoesADrainAndKeepsThePartnersManaGeneration() {
+        using var s = StartRun(3);                              // Novice Archer: 6 mana a turn
+        Skill(6);                                               // drained by 2
+        Assert.Equal(4f, Mana.ManaGeneration);
+        Intruder.CurrentHP = 1;
+        Board(8, 1, 10, 1);
+        Next(s, 1);
+        Turn(s, "drag NextCell0 Cell9");
+        Assert.Equal(6f, Mana.ManaGeneration);
+    }
+
+    [Fact]
+    public void TheThiefsSkillCostShowsNoCoinsBelowZero() {
+        using var s = StartRun(6);
+        Mana.SetMana(100);
+        Shows(s.Run("press PlayManager.UseItemChangeCurrent", "wait 2", "show"), "TopUI/EarnCoinText: 0");
+        Assert.Equal(0, (int)PlayManager.Instance.EarnCoin);
     }
 
     [Fact]
@@ -393,6 +423,14 @@ public class GameTests {
             s.Run("press ContinuePanel.OnRedPotionClick", "wait 1");
             Assert.Equal((40, 40), ((int)Player.Diamond, PlayManager.Instance.player.CurrentHP));
         }
+    }
+
+    [Fact]
+    public void TheDoubleCoinsRewardTakenWhileTheTotalCountsShowsTheCoinsAdded() {
+        using var s = StartRun();
+        PlayManager.Instance.Score = 1400;                       // 70 coins
+        Die(s, 16, "wait 15");                                  // the continue panel's time runs out
+        Shows(s.Run("press GameOverPanel.OnDoubleCoinAdWatch", "wait 0.5", "show"), "AdsBonusGoldText: +70");
     }
 
     [Fact]

@@ -61,8 +61,9 @@ public class LobbyTests {
         Assert.False(hardModePet.IsUsable);
         Assert.Matches("[\u4e00-\u9fff]", hardModePet.petName);
         GameData.SetLanguage(SystemLanguage.English);
+        var intro = DialogueTextDataManager.Instance.GetEventData("EVENT_LOBBY_INTRO").ContentData;
+        Assert.StartsWith("[getpet]19;[setpet]19;", intro[^1].ContentText[0]);
         var entrance = DialogueTextDataManager.Instance.GetEventData("EVENT_BUILD_0").ContentData;
-        Assert.StartsWith("[getpet]19;[setpet]19;", entrance[0].ContentText[0]);
         Assert.StartsWith("[addparam]entrance_built;", entrance[^1].ContentText[0]);
     }
 
@@ -91,6 +92,7 @@ public class LobbyTests {
         Assert.Equal(1, dialogue.currentLineIndex);
         Lobby.TalkThrough(s);
         Assert.False(dialogue.IsDialogActivate);
+        Assert.Equal(19, (int)GameParameter.Instance.playerData.SelectedPetID);   // the starting partner
         Assert.True(GameObject.Find("BuildListButton").transform.Find("GuideBox").gameObject.activeSelf);
         Assert.Null(GameObject.Find("NormalStartButton"));
         Assert.True(GameObject.Find("PetButton").transform.Find("LockImage").gameObject.activeSelf);
@@ -128,9 +130,8 @@ public class LobbyTests {
             Assert.Equal(1, (int)GameParameter.Instance.playerData.BuildData);
             s.Run("wait 8.6");
             Assert.True(Lobby.Room(0).BulidingCell.activeSelf);
-            Assert.Contains("PetNameText: Slime Baby", s.Run("show"));
+            Assert.True(DialogueManager.Instance.IsDialogActivate);
             Lobby.TalkThrough(s);
-            Assert.Equal(19, (int)GameParameter.Instance.playerData.SelectedPetID);
             Assert.True(LobbyManager.Instance.PetAnimator.gameObject.activeSelf);
             Assert.Equal("Pet_19", LobbyManager.Instance.PetAnimator.runtimeAnimatorController.name);
             Assert.NotNull(GameObject.Find("NormalStartButton"));
@@ -163,6 +164,20 @@ public class LobbyTests {
         s.Run("tap ExplainPanel/Canvas/Dialog/CloseButton", "wait 5");
         LobbyManager.Instance.gameState = GameState.AnimationPlaying;
         Assert.DoesNotContain("ExplainText", s.Run("tap Room1", "show"));
+    }
+
+    [Fact]
+    public void AReplayedEntranceStoryLeavesTheChosenPartner() {
+        string path;
+        using (var s = Lobby.Enter(setup: p => { Lobby.PastStory(p); p.playerData.SetPetUsable(19); })) {
+            path = s.DataPath;
+            PetManagePanel.Instance.OnSelectPet(PetDataManager.Instance.GetPetData(20));   // Farm Hen
+            s.Run("tap Room0", "tap ReplayButton", "wait 4");
+            Assert.Contains("DialogText: O", s.Run("show"));
+            Assert.True(PetAcquisitionPanel.Instance.pair.IsClosed());
+            Lobby.TalkThrough(s);
+        }
+        using (Lobby.Enter(new Session(path))) Assert.Equal(20, (int)GameParameter.Instance.playerData.SelectedPetID);
     }
 
     [Fact]
@@ -380,6 +395,17 @@ public class LobbyScreenTests {
         Assert.False(UnityEngine.Object.FindObjectOfType<ExitPanel>().GetComponent<UI_CanvasCameraPair>().IsClosed());
         s.Run("press ExitPanel.OnExitGame");
         Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void BackClosesTheCreditsOverTheSettingsBeforeTheSettings() {
+        using var s = Enter();
+        var settings = UnityEngine.Object.FindObjectOfType<SettingPanel>().pair;
+        Assert.Contains("CreditText", s.Run("press SettingPanel.Show", "press CreditPanel.Show", "key escape", "wait 0.5", "show"));   // held for a second
+        Assert.DoesNotContain("CreditText", s.Run("wait 0.6", "key escape", "wait 0.5", "show"));
+        Assert.False(settings.IsClosed());
+        s.Run("key escape");
+        Assert.True(settings.IsClosed());
     }
 
     [Fact]
