@@ -52,6 +52,7 @@ public class ADManager : Singleton<ADManager>
         OnAdLoaded = _OnAdLoaded;
         string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID"; // 광고 ID
 
+        if (interstitialAd != null) interstitialAd.Destroy();
         interstitialAd = new InterstitialAd(adUnitId);
 
         interstitialAd.OnAdLoaded += this.HandleOnAdLoaded;
@@ -142,16 +143,17 @@ public class ADManager : Singleton<ADManager>
 
     private void HandleRewardBasedVideoClosed(object sender, System.EventArgs e)
     {
+        StartCoroutine(AdResultCallback(AfterAdsShowing, adResult));
+        AfterAdsShowing = null; // the reload's failure is no result of this showing
         RequestRewardBasedVideo(); // 닫자마자 광고를 새로 장착함.
-        StartCoroutine(AdResultCallback());
 
     }
 
-    IEnumerator AdResultCallback() // 콜백 함수를 애니메이션 끝나고 해줌
+    IEnumerator AdResultCallback(System.Action<ShowResult> callback, ShowResult result) // 콜백 함수를 애니메이션 끝나고 해줌
     {
 
         yield return new WaitForEndOfFrame();
-        AfterAdsShowing(adResult);
+        callback(result);
 
     }
     private void HandleRewardBasedVideoStarted(object sender, System.EventArgs e)

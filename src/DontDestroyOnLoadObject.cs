@@ -14,7 +14,7 @@ public class DontDestroyOnLoadObject : MonoBehaviour
             DontDestroyOnLoadObject[] objects = FindObjectsOfType<DontDestroyOnLoadObject>();
             for (int i = 0; i < objects.Length; i++)
             {
-                if(objects[i].gameObject.GetInstanceID() != this.gameObject.GetInstanceID())
+                if(objects[i].gameObject.GetInstanceID() != this.gameObject.GetInstanceID() && objects[i].name == this.name)
                 {
                     Destroy(this.gameObject);
                 }

@@ -65,8 +65,7 @@ public class GameObjectPool<T> : MonoBehaviour where T : MonoBehaviour
 
         while (objStack.Count > 0)
         {
-            // Destroy is given the component, so the GameObjects themselves remain.
-            Destroy(objStack.Pop());
+            Destroy(objStack.Pop().gameObject);
         }
 
         activeObj.Clear();

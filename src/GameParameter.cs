@@ -92,7 +92,7 @@ public class GameParameter : Singleton<GameParameter> {
             SFX_Volume = value;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(SFXVolumeName, value);
             if (!SFXMute) {
-                Singleton<AudioManager>.Instance.SFXAudio.volume = 1.0f;
+                Singleton<AudioManager>.Instance.SFXAudio.volume = value / 10.0f;
             }
         }
     }
@@ -302,12 +302,13 @@ public class GameParameter : Singleton<GameParameter> {
 
             bool ExistPetData = false;
             // Older saves kept one companion value under the bare key with no index suffix. It is
-            // read into slot 0 and the key is deleted, so this branch runs at most once per
-            // device.
+            // read into slot 0 and written under slot 0's key before the bare key is deleted, so
+            // this branch runs at most once per device.
             if (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.HasKey(PetDataName))
             {
                 playerData.OwnPetData[0] = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(PetDataName, 0);
                 ExistPetData = true;
+                CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt(PetDataName + "_0", playerData.OwnPetData[0]);
 
                 CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.DeleteKey(PetDataName);
             }
@@ -360,6 +361,7 @@ public class GameParameter : Singleton<GameParameter> {
     /// </summary>
     void OnDestroy() {
         SaveValues();
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.OnAlterationDetected -= OnCheatingDetected;
     }
 
 	void Awake () {

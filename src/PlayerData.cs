@@ -19,7 +19,7 @@ public class PlayerData
     public bool IsBuilt(int index)
     {
         // Each bit of BuildData marks one built item; index must be 0 to 31.
-        return (BuildData & (1 << index)) > 0;
+        return (BuildData & (1 << index)) != 0;
     }
 
     public void SetPetUsable(int index)

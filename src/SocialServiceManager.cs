@@ -118,8 +118,7 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
     public void ShowAchievementUI()
     {
 
-        // The check covers only the next line. ShowAchievementsUI below runs whether or not
-        // sign-in was needed, and a successful sign-in calls it a second time.
+        // Without sign-in, the screen shows once sign-in succeeds.
         if(!Social.localUser.authenticated)
         Social.localUser.Authenticate((bool success) => {
             if (success)
@@ -127,14 +126,14 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
                 Social.ShowAchievementsUI();
             }
         });
+        else
         Social.ShowAchievementsUI();
     }
 
     public void ShowLeaderboardUI()
     {
 
-        // As with achievements, the unconditional call below also runs when sign-in is still in
-        // progress.
+        // As with achievements, the screen shows once sign-in succeeds.
         if (!Social.localUser.authenticated)
             Social.localUser.Authenticate((bool success) =>
             {
@@ -143,7 +142,8 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
                     Social.ShowLeaderboardUI();
                 }
             });
-        Social.ShowLeaderboardUI();
+        else
+            Social.ShowLeaderboardUI();
 
         
     }
@@ -341,7 +341,7 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
                             }
                             else
                             {
-                                resultCallback(true);
+                                resultCallback(false);
                             }
                         });
                     }

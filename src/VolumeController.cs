@@ -19,12 +19,12 @@ public class VolumeController : MonoBehaviour
     }
     public void SetAudioLevel(float volume)
     {
-        // The result is binary: 0 when SFX is muted, 1 otherwise.
+        // 0 when SFX is muted, else the 0-10 level divided by 10.
         if (GameParameter.Instance.SFXMute)
             audioLevel = 0;
         else
         {
-            audioLevel = 1;
+            audioLevel = volume / 10.0f;
         }
 
         audiosource.volume = audioLevel;

@@ -339,12 +339,14 @@ public class LobbyScreenTests {
     public void SettingsMuteSwitchLanguageRedeemCouponsAndSaveToTheCloud() {
         using var s = Enter();
         try {
+            Assert.Equal(0.5f, AudioManager.Instance.SFXAudio.volume);        // the stored effects level, 5 of 10
             s.Run("press SettingPanel.Show", "press SettingPanel.OnBGMClick", "press SettingPanel.OnEffectClick");
             Assert.Equal(0f, AudioManager.Instance.BGMAudio.volume);
             Assert.Equal(0f, DialogueManager.Instance.talkSoundFX.volume);
             Assert.Equal(1, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.BGMMuteName, 0));
-            s.Run("press SettingPanel.OnBGMClick");
+            s.Run("press SettingPanel.OnBGMClick", "press SettingPanel.OnEffectClick");
             Assert.Equal(0.5f, AudioManager.Instance.BGMAudio.volume);
+            Assert.Equal(0.5f, DialogueManager.Instance.talkSoundFX.volume);
 
             s.Run("press CouponPanel.SetActive", "type CouponInput NOSUCHCODE", "press CouponPanel.CheckCoupon");
             Assert.Contains("PopupText: 사용 할 수 없는 코드입니다.", s.Run("show"));

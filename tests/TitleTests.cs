@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,14 @@ public class TitleTests {
             var data = GameParameter.Instance.playerData;
             Assert.Equal(1234, (int)data.Coin);
             Assert.Equal(50, (int)data.Diamond);
+        }
+        path = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(path);
+        File.WriteAllText(Path.Combine(path, "PlayerPrefs.json"), "{\"MKPetOwnData\":262144}");   // an older save's partner
+        using (var older = new Session(path)) {
+            Assert.True(GameParameter.Instance.playerData.IsOwnPet(18));
+            PlayerPrefs.Reload();                                   // the app killed before it saves
+            Assert.Equal(262144, PlayerPrefs.GetInt(GameParameter.PetDataName + "_0"));
         }
     }
 }
