@@ -18,7 +18,7 @@ public class BuildStructureGuider : BaseTutorialActionBehaviour
     {
         base.Run(_OnComplete);
 
-        // This handler is never removed here, so it stays on the manager after the step completes.
+        // The handler is removed again when the Entrance is built and the step completes.
         DungeonDataManager.Instance.OnBuildComplete += OnBuildComplete;
         BulidListButton.onClick.AddListener(OnBuildButtonClick);
         EnteranceBuildButton.onClick.AddListener(OnEnteranceBuildClick);
@@ -50,6 +50,7 @@ public class BuildStructureGuider : BaseTutorialActionBehaviour
             NormalStartButton.gameObject.SetActive(true);
             BulidListButton.onClick.RemoveListener(OnBuildButtonClick);
             EnteranceBuildButton.onClick.RemoveListener(OnEnteranceBuildClick);
+            DungeonDataManager.Instance.OnBuildComplete -= OnBuildComplete;
 
             Complete();
         }

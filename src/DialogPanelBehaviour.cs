@@ -48,6 +48,8 @@ public class DialogPanelBehaviour : MonoBehaviour
 
     private void OnDisable()
     {
+        // A timer still pending from before is dropped; the next enable starts its own.
+        CancelInvoke("Close");
         characterImage.gameObject.SetActive(false);
     }
 

@@ -54,10 +54,10 @@ public class DialogueData
     {
         EventID = event_id;
 
-        if (!prevTextID.Equals(text_id))
+        if (tempData == null || !prevTextID.Equals(text_id))
         {
             // The first row has nothing earlier to commit.
-            if (prevTextID != string.Empty)
+            if (tempData != null)
             {
                 Commit();
             }

@@ -142,6 +142,8 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
         }
 
         currentLineIndex = 0;
+        // The new first line has not been shown yet, so a tap during its commands finishes it.
+        IsStreamEnd = false;
 
         // Only the first line has its script commands run. Later lines go straight to
         // ShowStringStream, so any command tags in them are shown as text.
@@ -233,9 +235,9 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                     HandledObjects.Add(go);
                 }
 
-                // If the ';' is missing, the replace does not match and the tag stays in the text,
-                // so it runs again on later passes.
-                text = text.Replace("[disableobject]" + targetID + ";", string.Empty);
+                // Without its closing ';' the argument runs to the end of the text, and is removed
+                // with the tag.
+                text = text.Replace("[disableobject]" + targetID + (startIndex + targetID.Length < text.Length ? ";" : string.Empty), string.Empty);
                 tap = true;
             }
 
@@ -267,7 +269,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                     }
                 }
 
-                text = text.Replace("[enableobject]" + targetID + ";", string.Empty);
+                text = text.Replace("[enableobject]" + targetID + (startIndex + targetID.Length < text.Length ? ";" : string.Empty), string.Empty);
                 tap = true;
             }
 
@@ -291,7 +293,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
 
                 GameEventManager.Instance.AddParameter(paramID);
 
-                text = text.Replace("[addparam]" + paramID + ";", string.Empty);
+                text = text.Replace("[addparam]" + paramID + (startIndex + paramID.Length < text.Length ? ";" : string.Empty), string.Empty);
                 tap = true;
             }
 
@@ -331,7 +333,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                     }
                 }
 
-                text = text.Replace("[getpet]" + petID + ";", string.Empty);
+                text = text.Replace("[getpet]" + petID + (startIndex + petID.Length < text.Length ? ";" : string.Empty), string.Empty);
                 tap = true;
             }
 
@@ -365,7 +367,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                     }
                 }
 
-                text = text.Replace("[setpet]" + petID + ";", string.Empty);
+                text = text.Replace("[setpet]" + petID + (startIndex + petID.Length < text.Length ? ";" : string.Empty), string.Empty);
                 tap = true;
             }
             #endregion
@@ -513,9 +515,10 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
         else
         {
             // A line that is empty after its commands are removed is skipped by advancing straight
-            // away.
+            // away; the next line's typing keeps its own flag and marker.
             IsStreamEnd = true;
             OnClickDialogueBox();
+            return;
         }
 
         IsStreamEnd = true;

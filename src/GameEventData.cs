@@ -42,7 +42,7 @@ public class GameEventData : MonoBehaviour
 
     /// <summary>
     /// With RequiredOver false the progress must equal RequireProgressNumber; with it true any
-    /// value at or above it qualifies.
+    /// value at or above it qualifies until the event has completed once.
     /// </summary>
     public bool IsRunnable()
     {
@@ -55,7 +55,7 @@ public class GameEventData : MonoBehaviour
         }
         else
         {
-            if (Singleton<GameParameter>.Instance.scenarioData.progress_number < RequireProgressNumber)
+            if (Singleton<GameParameter>.Instance.scenarioData.progress_number < RequireProgressNumber || IsCompleted())
             {
                 return false;
             }
@@ -184,7 +184,7 @@ public class GameEventData : MonoBehaviour
 
     /// <summary>
     /// Only the first call counts; later calls in the same run do nothing. Example:
-    /// RequireProgressNumber 3 sets progress to 4.
+    /// RequireProgressNumber 3 sets progress to 4, and a progress already past that stays.
     /// </summary>
     void Progressing()
     {
@@ -192,7 +192,7 @@ public class GameEventData : MonoBehaviour
         {
             if (!DontUpdateProgressNumber)
             {
-                Singleton<GameParameter>.Instance.scenarioData.progress_number = RequireProgressNumber + 1;
+                Singleton<GameParameter>.Instance.scenarioData.progress_number = System.Math.Max(Singleton<GameParameter>.Instance.scenarioData.progress_number, RequireProgressNumber + 1);
             }
 
             Progressed = true;

@@ -169,7 +169,7 @@ public class GameEventManager : Singleton<GameEventManager>
         int iteration = 100;
         int i = 0;
 
-        Stack<string> ScriptResolvData = new Stack<string>();
+        Queue<string> ScriptResolvData = new Queue<string>();
 
         while (ScriptRun && i < iteration)
         {
@@ -201,7 +201,7 @@ public class GameEventManager : Singleton<GameEventManager>
                
                 // Removes every copy of this exact command, so the same object is not handled
                 // twice.
-                text = text.Replace("[disableobject]" + obj_name + ";", string.Empty);
+                text = text.Replace("[disableobject]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
@@ -224,7 +224,7 @@ public class GameEventManager : Singleton<GameEventManager>
                         t.SetActive(true);
                 }
                
-                text = text.Replace("[enableobject]" + obj_name + ";", string.Empty);
+                text = text.Replace("[enableobject]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
@@ -246,7 +246,7 @@ public class GameEventManager : Singleton<GameEventManager>
                 // script is still running.
                 Singleton<GameEventManager>.Instance.AddParameter(obj_name);
 
-                text = text.Replace("[addparam]" + obj_name + ";", string.Empty);
+                text = text.Replace("[addparam]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
@@ -281,7 +281,7 @@ public class GameEventManager : Singleton<GameEventManager>
                     Singleton<PetAcquisitionPanel>.Instance.Show();
                 }
 
-                text = text.Replace("[getpet]" + obj_name + ";", string.Empty);
+                text = text.Replace("[getpet]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
@@ -309,7 +309,7 @@ public class GameEventManager : Singleton<GameEventManager>
                     Singleton<PetManagePanel>.Instance.OnSelectPet(newPetData);
                 }
 
-                text = text.Replace("[setpet]" + obj_name + ";", string.Empty);
+                text = text.Replace("[setpet]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
@@ -318,35 +318,35 @@ public class GameEventManager : Singleton<GameEventManager>
             // is done.
             if (text.Contains("[wait]"))
             {
-                ScriptResolvData.Push("[wait]");
+                ScriptResolvData.Enqueue("[wait]");
                 text = text.Replace("[wait]", string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[normalgamestart]"))
             {
-                ScriptResolvData.Push("[normalgamestart]");
+                ScriptResolvData.Enqueue("[normalgamestart]");
                 text = text.Replace("[normalgamestart]", string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[tutorialstart]"))
             {
-                ScriptResolvData.Push("[tutorialstart]");
+                ScriptResolvData.Enqueue("[tutorialstart]");
                 text = text.Replace("[tutorialstart]", string.Empty);
                 ScriptRun = true;
             }
             i++;
         }
 
-        // The stack pops in reverse order of discovery, so markers run in the reverse of the order
-        // their checks appear above.
+        // The queue runs markers in order of discovery, the order their checks appear above, so a
+        // wait comes before the game start.
         while (ScriptResolvData.Count > 0)
         {
-            string data = ScriptResolvData.Pop();
+            string data = ScriptResolvData.Dequeue();
             if (data == "[wait]")
             {
-                // Each [wait] delays the actions popped after it by 3 seconds.
+                // Each [wait] delays the actions taken after it by 3 seconds.
                 yield return new WaitForSeconds(3f);
             }
 

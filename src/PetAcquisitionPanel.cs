@@ -51,9 +51,8 @@ public class PetAcquisitionPanel : Singleton<PetAcquisitionPanel> {
 			
 		}
 
-		// The rating prompt is skipped for pet 19. This line reads petData even when it is null,
-		// so SetPetData must run before Show.
-		if(petData.petID != 19){
+		// The rating prompt is skipped for pet 19, and when no pet data is set.
+		if(petData != null && petData.petID != 19){
 			if(!GameParameter.Instance.UserDoRating && !GameParameter.Instance.LatingUsShown){
 				RatingUsPanel.Instance.Show ();
 			}

@@ -249,9 +249,9 @@ public class ShopItem : MonoBehaviour
             {
                 NomoreAd.SetActive(true);
                 AdErrorText.text = Singleton<TextDataManager>.Instance.GetText("UI_NO_MORE_AD");
-                // The name string has to match the AdErrorHide method below for Invoke to find it.
-                Invoke("AdErrorHide", 3.0f);
             }
+            // The name string has to match the AdErrorHide method below for Invoke to find it.
+            Invoke("AdErrorHide", 3.0f);
             itemUseButton.interactable = false;
         }
         else
@@ -260,8 +260,8 @@ public class ShopItem : MonoBehaviour
             {
                 NomoreAd.SetActive(true);
                 AdErrorText.text = Singleton<TextDataManager>.Instance.GetText("UI_AD_ERROR");
-                Invoke("AdErrorHide", 3.0f);
             }
+            Invoke("AdErrorHide", 3.0f);
             itemUseButton.interactable = false;
         }
     }

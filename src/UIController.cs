@@ -172,6 +172,7 @@ public class UIController : Singleton<UIController>
         {
             Debug.LogError("카메라 트랜지션 효과 오브젝트가 씬에 존재하지 않습니다.");
             OnTransitionExit();
+            CloseUI();
             return;
         }
 
@@ -230,7 +231,6 @@ public class UIController : Singleton<UIController>
     {
         Debug.Log("모든 메인 UI 닫기");
 
-        defaultUI.PairCanvas.gameObject.SetActive(!hideMain);
         UI_CanvasCameraPair[] copyArray = uiStack.ToArray();
 
         //스택 전부 비우기
@@ -238,6 +238,8 @@ public class UIController : Singleton<UIController>
         {
             CloseUI();
         }
+        // Set after the last CloseUI, which shows the main UI again.
+        defaultUI.PairCanvas.gameObject.SetActive(!hideMain);
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ public class UpgradeDataManager : Singleton<UpgradeDataManager>
     {
         get
         {
-            if (GameParameter.Instance.playerData.IsBuilt(5))
+            if (!GameParameter.Instance.HardModeStarted && GameParameter.Instance.playerData.IsBuilt(5))
             {
                 return AddManaGenValue;
             }
@@ -81,7 +81,7 @@ public class UpgradeDataManager : Singleton<UpgradeDataManager>
     {
         get
         {
-            if (GameParameter.Instance.playerData.IsBuilt(6))
+            if (!GameParameter.Instance.HardModeStarted && GameParameter.Instance.playerData.IsBuilt(6))
             {
                 return DefaultManaPotionFillAmount + AddManaPotionFillAmount;
             }

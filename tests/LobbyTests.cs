@@ -255,6 +255,33 @@ public class LobbyTests {
         progressor.OnClick();                                  // a later click ends nothing again
         Assert.Equal(2, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0));
     }
+
+    [Fact]
+    public void AnEventForItsNumberAndOverRunsOnceAndKeepsTheProgress() {
+        using var s = Lobby.Enter(setup: Lobby.PastStory);
+        GameEventManager.Instance.eventDataList[1].RequiredOver = true;
+        DialogueManager.Instance.RunScriptCode("[addparam]entrance_built;");
+        Assert.Equal(8, GameParameter.Instance.scenarioData.progress_number);
+        var progressor = UnityEngine.Object.FindObjectOfType<GameStartEventProgressor>();
+        progressor.OnClick();                                  // ends the event, which does not start again
+        GameParameter.Instance.scenarioData.progress_number = 5;
+        progressor.OnClick();
+        Assert.Equal(8, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(ScenraioProcessData.SaveProgressNumberName, 0));
+    }
+
+    [Fact]
+    public void ALinesCommandsAreTakenOutAndATapMovesOneStepAtATime() {
+        using var s = Lobby.Enter(setup: Lobby.PastStory);
+        var dialogue = DialogueManager.Instance;
+        UIController.Instance.AddUI(dialogue.pair);
+        dialogue.StartDialogue(new[] { "[enableobject]Nothing;", "A line of commands alone is passed over.", "End." });
+        s.Run("tap DialogueBox", "tap DialogueBox");           // passes the empty line, then types the next one out
+        Assert.Equal(1, dialogue.currentLineIndex);
+        Lobby.TalkThrough(s);
+        dialogue.StartDialogue(new[] { "[wait]After a wait.[enableobject]Nothing", "End." });   // a tag without its ';'
+        s.Run("wait 1", "tap DialogueBox", "wait 3");          // a tap in the wait shows the first line
+        Assert.Equal((0, "After a wait."), (dialogue.currentLineIndex, dialogue.CurrentDialogBox.dialogText.text));
+    }
 }
 
 public class LobbyScreenTests {
@@ -330,6 +357,9 @@ public class LobbyScreenTests {
         Assert.Equal(20, CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt(GameParameter.CurrentPetIDName, 0));
         Assert.Equal("Pet_20", LobbyManager.Instance.PetAnimator.runtimeAnimatorController.name);
         Assert.Equal(("Choose", "Partner"), (shown[0].SelectText.text, shown[1].SelectText.text));
+        Player.SetPetUsable(20);
+        PetAcquisitionPanel.Instance.Show();                   // with no pet set: the list still refreshes
+        Assert.Equal(3, panel.PetGridList.GetComponentsInChildren<PetItem>().Length);
         s.Run("tap MonsterSideFilter");
         Assert.Empty(panel.PetGridList.GetComponentsInChildren<PetItem>());
         Assert.Contains("PetManagePanel/Canvas/Dialog/NoPetText: No pet", s.Run("show"));
@@ -406,6 +436,10 @@ public class LobbyScreenTests {
         Assert.False(settings.IsClosed());
         s.Run("key escape");
         Assert.True(settings.IsClosed());
+        s.Run("press SettingPanel.Show");
+        UIController.Instance.CloseAllUI();                    // the main screen stays hidden
+        Assert.True(settings.IsClosed());
+        Assert.DoesNotContain("MainScreen/Canvas", s.Run("show"));
     }
 
     [Fact]
