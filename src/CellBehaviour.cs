@@ -222,9 +222,9 @@ public class CellBehaviour : CellData
     {
         var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
-        // An overlay cell takes one damage instead of the piece changing, unless
+        // An active overlay cell takes one damage instead of the piece changing, unless
         // OnlyForDataChanging is set; then the data is written under it.
-        if (ranodmItemCell != null && OnlyForDataChanging == false)
+        if (ranodmItemCell != null && ranodmItemCell.IsActivated && OnlyForDataChanging == false)
         {
             if (ranodmItemCell.IsActivated)
                 ranodmItemCell.AddDamage(1);

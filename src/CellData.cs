@@ -75,10 +75,10 @@ public class CellData : MonoBehaviour
         if (current == CellDirection.None)
             return CellDirection.None;
 
-        // Adds or subtracts 2, so 3 maps to 1 and 0 maps to 2.
+        // Adds or subtracts 3, so 3 maps to 0 and 1 maps to 4.
         if ((int)current > 2)
-            return (CellDirection)((int)current - 2);
+            return (CellDirection)((int)current - 3);
 
-        return (CellDirection)((int)current + 2);
+        return (CellDirection)((int)current + 3);
     }
 }

@@ -38,8 +38,6 @@ public class ComboManager : MonoBehaviour
         if (count <= 1)
             return;
 
-        // Shared fields mean a new combo during a running animation overwrites the text and bonus
-        // the earlier coroutine pays out.
         duration = time;
 
         if (count <= 2)
@@ -75,14 +73,17 @@ public class ComboManager : MonoBehaviour
 
     IEnumerator BonusPanelAnimation()
     {
+        // Each showing keeps its own text and bonus, so a new combo during the wait takes neither.
+        GameObject text = currentText;
+        int bonus = currentBonus;
         currentText.SetActive(true);
         BonusPanel.gameObject.SetActive(true);
         iTween.ScaleFrom(BonusPanel.gameObject, new Vector3(1, 0, 1), 0.3f);
         yield return new WaitForSeconds(duration);
         // The coin bonus is paid after the display time, scaled by petBonus: 200 with a petBonus
         // of 2 gives 400.
-        PlayManager.Instance.EarnCoin += currentBonus * petBonus;
+        PlayManager.Instance.EarnCoin += bonus * petBonus;
         BonusPanel.gameObject.SetActive(false);
-        ObjectPool.current.PoolObject(currentText);
+        ObjectPool.current.PoolObject(text);
     }
 }

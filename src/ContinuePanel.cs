@@ -32,6 +32,11 @@ public class ContinuePanel : MonoBehaviour
         ContinueByPotionButton.gameObject.SetActive(true);
         ContinueByAD.gameObject.SetActive(true);
         TimeBarText.gameObject.SetActive(true);
+        // An earlier showing's ad result and gem count are undone.
+        TapText.gameObject.SetActive(true);
+        NomoreAd.SetActive(false);
+        ContinueByAD.interactable = true;
+        ContinueByPotionButton.interactable = true;
 
         // Continuing with gems costs 10, so below that the gem button stays visible but cannot be
         // pressed.
@@ -153,7 +158,13 @@ public class ContinuePanel : MonoBehaviour
             return;
         }
 
-        // The countdown is not stopped here. It is left for Close to end along with the panel.
+        // Close hides only the panel's canvas, so the countdown is stopped here, or it would end the
+        // continued run.
+        if (ieTimer != null)
+        {
+            StopCoroutine(ieTimer);
+        }
+
         PlayManager.Instance.Diamond -= 10;
         PlayManager.Instance.OnContinueGame();
         Close();

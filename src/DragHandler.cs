@@ -76,9 +76,10 @@ public class DragHandler : MonoBehaviour
 
     void OnMouseUp()
     {
+        // Out of play the piece is not placed, but it still goes back and the drag ends.
         if (Singleton<PlayManager>.Instance.gameState != GameState.Playing)
         {
-            return;
+            isDragStarted = false;
         }
         
         var isMovableConnected = false;

@@ -184,6 +184,7 @@ public class GameUI : Singleton<GameUI>
         // Completing earlier tweens and snapping alpha to 1 restarts the pop-up cleanly, even
         // while a previous fade is still running.
         ComboText.DOComplete();
+        ComboText.transform.DOComplete();
         ComboText.DOFade(1f, 0f);
         ComboText.transform.DOPunchScale(Vector3.one * 0.2f, 0.3f, 6, 1);
         ComboText.DOFade(0f, 0.3f).SetDelay(1f);
@@ -197,7 +198,8 @@ public class GameUI : Singleton<GameUI>
         
 
         // Invoke finds the method by its name string, so renaming CloseDialog causes no compile
-        // error, but the dialog would no longer close.
+        // error, but the dialog would no longer close. An earlier dialog's close is dropped.
+        CancelInvoke("CloseDialog");
         Invoke("CloseDialog", ShowTime);
     }
 
@@ -313,7 +315,7 @@ public class GameUI : Singleton<GameUI>
         Camera UICamera = pair.PairCamera;
 
         // Calculate InGame Position
-        Vector2 ScreenPos = MainCamera.WorldToScreenPoint(position);
+        Vector2 ScreenPos = MainCamera.WorldToScreenPoint(position + new Vector3(X_Cor, Y_Cor, 0f));
         var worldPos = UICamera.ScreenToWorldPoint(ScreenPos);
         var gameObject = ObjectPool.current.GetObject(DamageUITextPrefab);
         var GoldEffectTextItem = gameObject.GetComponent<EffectText>();

@@ -78,7 +78,7 @@ public class Intruder : MonoBehaviour
     }
 
     /// <summary>
-    /// Only x moves. Lerp runs from the current position each frame with t = elapsed time * speed,
+    /// Lerp runs from the current position each frame with t = elapsed time * speed,
     /// so it eases in and snaps once t reaches 1; with speed 2 that takes 0.5s. After arriving
     /// within 0.001 it waits 1s before the callback.
     /// </summary>
@@ -92,7 +92,7 @@ public class Intruder : MonoBehaviour
         {
             float distCovered = (Time.time - startTime) * speed;
             float posX = Mathf.Lerp(transform.position.x, movePosition.x, distCovered);
-            transform.position = new Vector3(posX, transform.position.y, transform.position.z);
+            transform.position = new Vector3(posX, Mathf.Lerp(transform.position.y, movePosition.y, distCovered), Mathf.Lerp(transform.position.z, movePosition.z, distCovered));
             yield return new WaitForEndOfFrame();
         }
         yield return new WaitForSeconds(1.0f);
@@ -186,8 +186,8 @@ public class Intruder : MonoBehaviour
                         break;
                     }
 
-                    // The loop also stops once the remaining candidates number exactly grade + 1.
-                    if (nonSpecialCells.Count == petData.grade + 1)
+                    // The loop also stops once grade + 1 cells are made.
+                    if (i + 1 == petData.grade + 1)
                     {
                         break;
                     }

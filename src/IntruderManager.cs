@@ -112,6 +112,8 @@ public class IntruderManager : Singleton<IntruderManager> {
     public void Initialize(int petID, int currentHp = -1, int level = 1, int NextIntruderID = 0, int attackTimeCount = -1)
     {
         CurrentIntruderData = Singleton<PetDataManager>.Instance.GetPetData(petID);
+        // The level is set first, so a drawn next intruder gets this level's grade range.
+        CurrentLevel = level;
         if (NextIntruderID > 0)
         {
             NextIntruderData = Singleton<PetDataManager>.Instance.GetPetData(NextIntruderID);
@@ -120,8 +122,6 @@ public class IntruderManager : Singleton<IntruderManager> {
         {
             NextIntruderData = GetRandomNextIntruder(petID);
         }
-
-        CurrentLevel = level;
 
         Singleton<GameUI>.Instance.IntruderLevelText.text = "LEVEL " + CurrentLevel.ToString();
 

@@ -26,6 +26,7 @@ public class Pet : MonoBehaviour
     public ParticleSystem PetOnSkillEffect;
 
     IEnumerator ieTextBallon;
+    bool zadHPBonus;
 
     public void Awake()
     {
@@ -495,15 +496,20 @@ public class Pet : MonoBehaviour
                 break;
 
             // 자드, intruder HP 50% 이상 +20
+            // The +20 is added to and taken off the level and boss bonus that Zad stacks.
             case PetType.Zad:
                 if (Singleton<PlayManager>.Instance.intruder.CurrentHP >= Singleton<PlayManager>.Instance.intruder.CurrentMaxHP * 0.5f)
                 {
-                    Singleton<PlayManager>.Instance.bonusBaseAttackPoint = 20;
+                    Singleton<PlayManager>.Instance.bonusBaseAttackPoint += zadHPBonus ? 0 : 20;
+                    zadHPBonus = true;
                     ShowEmoticon(EmoticonType.Attack);
                     PetOnSkillEffect.Play();
                 }
                 else
-                    Singleton<PlayManager>.Instance.bonusBaseAttackPoint = 0;
+                {
+                    Singleton<PlayManager>.Instance.bonusBaseAttackPoint -= zadHPBonus ? 20 : 0;
+                    zadHPBonus = false;
+                }
                 break;
 
             // 에리스, 마나 꽉차면 원래 점수의 x1.5

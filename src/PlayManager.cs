@@ -1696,6 +1696,8 @@ public class PlayManager : Singleton<PlayManager>
                     if (hit.collider.gameObject.GetComponent<CellBehaviour>().cellData == 0) return;
                     // The snapshot is taken before the destroy so undo can restore the cell.
                     SaveBackup();
+                    // Disarmed at once, so a tap while the fireball flies fires no second one.
+                    currentItem = ItemType.None;
                     float timer = fireBallManager.Shoot(hit.collider.gameObject.transform.position);
                     StartCoroutine(StartCellDestroy(hit.collider.gameObject.GetComponent<CellBehaviour>(), timer));
 
@@ -1719,6 +1721,8 @@ public class PlayManager : Singleton<PlayManager>
                         hit.collider.gameObject.GetComponent<CellBehaviour>().cellData == 7) // max = 7
                         return;
                     SaveBackup();
+                    // Disarmed at once, so a tap during the upgrade upgrades nothing more.
+                    currentItem = ItemType.None;
                     StartCoroutine(StartCellUpgrade(hit.collider.gameObject.GetComponent<CellBehaviour>()));
                     Singleton<GameUI>.Instance.InformationPanel.SetActive(false);
 

@@ -79,7 +79,8 @@ public class RandomItemCellCreator : Singleton<RandomItemCellCreator>
 
     public bool ItemCreate(bool isRandom = true)
     {
-        var chance = 1f;
+        // Without a roll the chance is 0, which passes any createChance.
+        var chance = 0f;
         if (isRandom)
         {
             chance = Random.Range(0f, 1f);

@@ -87,8 +87,8 @@ public class TestCode : MonoBehaviour
         float currentFillAmount = SecondBar.fillAmount;
 
         // The bar drains at speed * 1.5 fill per second (3 per second at the default of 2) until
-        // it drops just below the current HP ratio.
-        while (SecondBar.fillAmount >= CurrentHP / MaxHP)
+        // it reaches the current HP ratio.
+        while (SecondBar.fillAmount > CurrentHP / MaxHP)
         {
             SecondBar.fillAmount -= speed * Time.deltaTime * 1.5f;
             yield return new WaitForEndOfFrame();

@@ -181,6 +181,8 @@ public class GameTests {
             Turn(s, "drag NextCell0 Cell9");
             Assert.Equal((2, 1, 1), (Cell(9), Cell(8), Cell(10)));   // the iced pieces stay
             Assert.Equal(1, Over<IceCell>(8).HP);
+            s.Run("press PlayManager.UseItemUpgrader", "tap Cell8", "wait 3");   // breaks the ice and raises the piece
+            Assert.Equal(2, Cell(8));
 
             Skill(9);                                           // stone on the one free piece
             Assert.Equal(0, Cell(9));
@@ -203,6 +205,15 @@ public class GameTests {
             Assert.Equal(23, Mana.Mana);
             Assert.Contains($"Cell9/StoneCell(Clone)/TurnLeftText: {turns - 1}", shown);
             Assert.Contains($"{locked.name}/LockerImage/LockText: 9", shown);
+        }
+        using (var s = StartRun()) {
+            Board(0, 1, 2, 1, 4, 2, 6, 2, 8, 3);
+            Skill(7);                                           // grade 3: four of the five pieces iced
+            Assert.Equal(4, Object.FindObjectsOfType<IceCell>().Length);
+            bool walked = false;
+            Intruder.NextIntruder.OnWalk(Vector3.zero, () => walked = true);   // a walk down as well
+            s.Run("wait 3");
+            Assert.True(walked);
         }
         using (var s = StartRun(34)) {                          // the Beholder withstands mana burn
             Mana.SetMana(50);
@@ -236,6 +247,15 @@ public class GameTests {
             Next(s, 1);
             Turn(s, "drag NextCell0 Cell9");
             Assert.Equal(3 * (10 + 2 + 5), PlayManager.Instance.Score);
+        }
+        using (var s = StartRun(17)) {                          // Zad: +20 at half HP or more, on top of 1 a boss
+            (Intruder.CurrentIntruderData.IsBoss, Intruder.CurrentHP) = (true, 1);
+            Board(8, 1, 10, 1);
+            Next(s, 1);
+            Turn(s, "drag NextCell0 Cell9");
+            Board(3, 1, 4, 1);
+            Next(s, 1);
+            Assert.Contains($"AttackPointText: {Pet.AttackPoint + 21}", Turn(s, "drag NextCell0 Cell5"));
         }
         using (var s = StartRun(1)) {                           // Novice Boy: 20 coins for each intruder defeated
             Intruder.CurrentHP = 1;
@@ -285,6 +305,10 @@ public class GameTests {
         ui.ShowNextShieldPopup(new[] { 3, 0, 2 });            // a gap in the guard set
         Assert.Equal(new[] { true, true, false }, ui.NextShieldCellImages.Select(i => i.gameObject.activeSelf));
         Assert.Equal("MiniCell2", ui.NextShieldCellImages[1].sprite.name);
+        PlayManager.Instance.comboManager.ShowTextByComboCount(2, 1f);
+        PlayManager.Instance.comboManager.ShowTextByComboCount(3, 1f);   // a second combo while the first waits
+        Assert.DoesNotContain("GoodText(Clone)", s.Run("wait 1.5", "show"));
+        Assert.Equal(10 + 50, (int)PlayManager.Instance.EarnCoin);
 
         PlayManager.Instance.bossSkillManager.SilenceSkill(1 << 3, 10);   // undo silenced
         Intruder.attackCoolTimeCount = 4;
@@ -349,10 +373,10 @@ public class GameTests {
         Assert.Equal((2, 50f), (Cell(8), Mana.Mana));
         Shows(s.Run("press PlayManager.UseManaPotion", "wait 1", "show"), "TopUI/CoinText: 4,900", "PotionButton/CostText: 200");   // 30 mana
         Shows(s.Run("press PlayManager.UseItemDestoyer", "show"), "InformationText: Tap a piece to destroy it.");
-        s.Run("tap Cell8", "wait 3");
-        Assert.Equal((0, 25f), (Cell(8), Mana.Mana));
+        s.Run("tap Cell8", "tap Cell10", "wait 3");                 // a second tap while the fireball flies
+        Assert.Equal((0, 3, 25f), (Cell(8), Cell(10), Mana.Mana));
         Shows(s.Run("press PlayManager.UseItemUpgrader", "show"), "InformationText: Tap a piece to upgrade it.");
-        Shows(s.Run("tap Cell10", "wait 3", "show"), "Cell10/Character/Piece4(Clone): 4", "TopUI/DiaText: 48", "UpgraderButton/CostText: 4");
+        Shows(s.Run("tap Cell10", "tap Cell10", "wait 3", "show"), "Cell10/Character/Piece4(Clone): 4", "TopUI/DiaText: 48", "UpgraderButton/CostText: 4");
 
         Mana.SetMana(100);
         var before = NextCellManager.Instance.GetCurrentData();
@@ -374,6 +398,7 @@ public class GameTests {
     [Fact]
     public void GemItemsPayWhenMergedAndAFullBoardCostsHalfTheHp() {
         using var s = StartRun();
+        Assert.True(RandomItemCellCreator.Instance.ItemCreate(false));     // made without a roll, whatever the chance
         RandomItemCellCreator.Instance.createChance = 1;
         Next(s, 1);
         Turn(s, "drag NextCell0 Cell9");
@@ -420,8 +445,9 @@ public class GameTests {
         }
         using (var s = StartRun(path: path)) {                      // or 10 gems
             Die(s, 16);
-            s.Run("press ContinuePanel.OnRedPotionClick", "wait 1");
+            s.Run("press ContinuePanel.OnRedPotionClick", "wait 8");   // the panel's time would have run out
             Assert.Equal((40, 40), ((int)Player.Diamond, PlayManager.Instance.player.CurrentHP));
+            Assert.Equal(GameState.Playing, PlayManager.Instance.gameState);
         }
     }
 
