@@ -21,7 +21,6 @@ public static partial class Scenes {
         var camera = Obj("Main Camera", null, true, typeof(Camera), typeof(ProCamera2DShake), typeof(GameCamera));
         camera.tag = "MainCamera";
         camera.transform.position = new Vector3(0, 0, -10);
-        camera.GetComponent<ProCamera2DShake>().ShakePresets.AddRange(new[] { "PlayerHit", "LargeExplosion" }.Select(n => new ShakePreset { name = n }));
         Add<EventSystem>("EventSystem");
 
         var sprites = DataManagers();

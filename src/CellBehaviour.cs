@@ -226,8 +226,7 @@ public class CellBehaviour : CellData
         // OnlyForDataChanging is set; then the data is written under it.
         if (ranodmItemCell != null && ranodmItemCell.IsActivated && OnlyForDataChanging == false)
         {
-            if (ranodmItemCell.IsActivated)
-                ranodmItemCell.AddDamage(1);
+            ranodmItemCell.AddDamage(1);
         }
         else
         {

@@ -187,7 +187,7 @@ public class Intruder : MonoBehaviour
                     }
 
                     // The loop also stops once grade + 1 cells are made.
-                    if (i + 1 == petData.grade + 1)
+                    if (i == petData.grade)
                     {
                         break;
                     }

@@ -38,18 +38,12 @@ namespace Com.LuisPedroFonseca.ProCamera2D {
         }
     }
 
-    /// <summary>A named shake, as the shake extension's inspector lists them.</summary>
-    public class ShakePreset : ScriptableObject { }
-
     /// <summary>Camera shakes by preset name: a one-off shake, or a constant one until it is stopped.</summary>
     public class ProCamera2DShake : MonoBehaviour {
-        public List<ShakePreset> ShakePresets = new List<ShakePreset>();
         string constantShakePreset;
         string lastShakePreset;
 
-        /// <summary>Shakes with the preset of that name; one the inspector lacks is warned of, and nothing shakes.</summary>
         public void Shake(string presetName) {
-            if (!ShakePresets.Exists(p => p.name == presetName)) { Debug.LogWarning("ProCamera2DShake: no shake preset " + presetName); return; }
             lastShakePreset = presetName;
         }
 
