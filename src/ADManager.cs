@@ -33,8 +33,7 @@ public class ADManager : Singleton<ADManager>
     {
         yield return new WaitForSeconds(1f);
 
-        string appId = string.Empty;
-        appId = "YOUR_ADMOB_APP_ID"; // 광고 ID
+        string appId = "YOUR_ADMOB_APP_ID"; // 광고 ID
 
         MobileAds.Initialize(appId);
 
@@ -115,8 +114,7 @@ public class ADManager : Singleton<ADManager>
     {
         Debug.Log("구글 애드몹 리워드 광고 초기화");
 
-        string AdUnitId; // 광고 ID
-        AdUnitId = "YOUR_REWARDED_AD_UNIT_ID";
+        string AdUnitId = "YOUR_REWARDED_AD_UNIT_ID"; // 광고 ID
 
         rewardBasedVideo = RewardBasedVideoAd.Instance;
 

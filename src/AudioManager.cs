@@ -16,10 +16,9 @@ public class AudioManager : Singleton<AudioManager>
 
     public void PlayRandomBGM()
     {
-        int bgmType = (int)BGMType.IN_GAME_1;
         // The integer Range excludes its upper bound, so BOSS_1 and anything after it are never
         // chosen.
-        bgmType = Random.Range((int)BGMType.IN_GAME_1, (int)BGMType.BOSS_1);
+        int bgmType = Random.Range((int)BGMType.IN_GAME_1, (int)BGMType.BOSS_1);
         PlayBGM((BGMType)bgmType);
     }
     
