@@ -94,7 +94,7 @@ public abstract class GameDatabase<T1, T2> : MonoBehaviour where T1 : DatabaseOb
         while (iterator.MoveNext())
         {
             KeyValuePair<string, JSONValue> entry = (KeyValuePair<string, JSONValue>)iterator.Current;
-            JSONObject jsonObj = entry.Value.Obj as JSONObject;
+            JSONObject jsonObj = entry.Value.Obj;
 
             T1 dataObj = MakeDataObject(jsonObj);
             if (dataObj != null)

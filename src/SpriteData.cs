@@ -39,7 +39,7 @@ public class SpriteData : Singleton<SpriteData>
         {
             if(PetSprites[i].name == name)
             {
-                return PetSprites[i] as Sprite;
+                return PetSprites[i];
             }
         }
 
