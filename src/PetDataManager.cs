@@ -144,23 +144,21 @@ public class PetDataManager : Singleton<PetDataManager> {
 		public int Compare(PetData x, PetData y)
 		{
 
-			PetData a = (PetData)x;
-			PetData b = (PetData)y;
-			if (!a.IsIntruder && !b.IsIntruder) {
-				if (a.grade > b.grade)
+			if (!x.IsIntruder && !y.IsIntruder) {
+				if (x.grade > y.grade)
 					return 1;
-				else if (a.grade < b.grade)
+				else if (x.grade < y.grade)
 					return -1;
 				else
 					return 0;
-			} else if (!a.IsIntruder && b.IsIntruder) {
+			} else if (!x.IsIntruder && y.IsIntruder) {
 				return 1;
-			} else if (a.IsIntruder && !b.IsIntruder) {
+			} else if (x.IsIntruder && !y.IsIntruder) {
 				return -1;
 			} else {
-				if (a.grade > b.grade)
+				if (x.grade > y.grade)
 					return 1;
-				else if (a.grade < b.grade)
+				else if (x.grade < y.grade)
 					return -1;
 				else
 					return 0;
