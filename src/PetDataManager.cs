@@ -51,16 +51,16 @@ public class PetDataManager : Singleton<PetDataManager> {
 			int goldCost_ = (int)encodedPet.GetNumber ("GOLD_COST");
 			int diamondCost_ = (int)encodedPet.GetNumber ("DIAMOND_COST");
 			int requireScore_ = (int)encodedPet.GetNumber ("REQUIRE_SCORE");
-			string url_ = encodedPet.GetString ("IMAGE_NAME");
+			string image_ = encodedPet.GetString ("IMAGE_NAME");
 			string anim = encodedPet.GetString ("ANIMATOR");
-			bool striker = encodedPet.GetBoolean ("IS_INTRUDER");
+			bool isIntruder = encodedPet.GetBoolean ("IS_INTRUDER");
 			int ap = (int)encodedPet.GetNumber ("ATTACK_POINT");
 			int skillId = (int)encodedPet.GetNumber ("SKILL_ID");
 			int hp = (int)encodedPet.GetNumber ("HP");
 			bool usable = encodedPet.GetBoolean ("IS_USABLE");
 
 			// IsBoss is always stored as false here.
-			database.Add (new PetData (_id,_grade, name_, explain_, ability_, goldCost_, diamondCost_, requireScore_, url_, anim, false, striker, ap, skillId, hp, usable));
+			database.Add (new PetData (_id,_grade, name_, explain_, ability_, goldCost_, diamondCost_, requireScore_, image_, anim, false, isIntruder, ap, skillId, hp, usable));
 		}
 
 		PetGradeComparer comparer = new PetGradeComparer();
