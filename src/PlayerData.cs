@@ -25,18 +25,18 @@ public class PlayerData
     public void SetPetUsable(int index)
     {
         // Two 32-bit words cover pets 0 to 63. Example: index 33 sets bit 1 of word 1.
-        int parity = index / 32;
-        int index_n = index % 32;
-        OwnPetData[parity] |= (1 << index_n);
+        int word = index / 32;
+        int bit = index % 32;
+        OwnPetData[word] |= (1 << bit);
     }
 
     public bool IsOwnPet(int index)
     {
-        int parity = index / 32;
-        int index_n = index % 32;
+        int word = index / 32;
+        int bit = index % 32;
 
         // Cast to uint so bit 31, which is negative as an int, still tests as owned.
-        uint testBit = (uint)(OwnPetData[parity]) & (uint)(1 << index_n);
+        uint testBit = (uint)(OwnPetData[word]) & (uint)(1 << bit);
 
         return testBit != 0;
     }
