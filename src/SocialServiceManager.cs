@@ -272,16 +272,16 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
             currentSaveName,
             DataSource.ReadCacheOrNetwork,
             ConflictResolutionStrategy.UseOriginal,
-            (status1, game1) =>
+            (openStatus, game) =>
             {
-                if (status1 == SavedGameRequestStatus.Success)
+                if (openStatus == SavedGameRequestStatus.Success)
                 {
                     if (restore)
                     {
-                        savedGameClient.ReadBinaryData(game1,
-                            (status2, data) =>
+                        savedGameClient.ReadBinaryData(game,
+                            (readStatus, data) =>
                             {
-                                if (status2 == SavedGameRequestStatus.Success)
+                                if (readStatus == SavedGameRequestStatus.Success)
                                 {
                                     resultCallback(OnRestoreData(data));
                                 }
@@ -332,10 +332,10 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
                             DataList.AddRange(BitConverter.GetBytes(ObscuredPrefs.GetBool(Singleton<GameParameter>.Instance.CouponArray[i].CouponName, false)));
                         }
 
-                        savedGameClient.CommitUpdate(game1, updatedMetaData, DataList.ToArray(),
-                        (status2, game2) =>
+                        savedGameClient.CommitUpdate(game, updatedMetaData, DataList.ToArray(),
+                        (commitStatus, savedGame) =>
                         {
-                            if (status2 == SavedGameRequestStatus.Success)
+                            if (commitStatus == SavedGameRequestStatus.Success)
                             {
                                 resultCallback(true);
                             }
