@@ -420,7 +420,7 @@ public class SocialServiceManager : Singleton<SocialServiceManager>
             catch (Exception e)
             {
                 // Fallback pet ID used when the saved data ends before this field.
-                Singleton<GameParameter>.Instance.playerData.SelectedPetID = 19;
+                Singleton<GameParameter>.Instance.playerData.SelectedPetID = (int)PetType.SlimeBaby;
 
             }
             for (int i = 0; i < Singleton<GameParameter>.Instance.CouponArray.Length; i++)
