@@ -67,9 +67,9 @@ public abstract class GameDatabase<T1, T2> : MonoBehaviour where T1 : DatabaseOb
     protected virtual bool LoadJsonData(string path)
     {
         // resources폴더에서 JSON파일 읽어오기
-        TextAsset api_list_json = Resources.Load<TextAsset>(filePath);
-        if (api_list_json != null)
-            jsonData = JSONObject.Parse(api_list_json.text);
+        TextAsset jsonAsset = Resources.Load<TextAsset>(filePath);
+        if (jsonAsset != null)
+            jsonData = JSONObject.Parse(jsonAsset.text);
 
         if (jsonData == null)
         {
