@@ -58,7 +58,7 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
         Singleton<GameParameter>.Instance.loginID = loginid;
         Singleton<GameParameter>.Instance.socialNickname = nickname;
         Singleton<GameParameter>.Instance.serviceType = SocialServiceType.GooglePlay;
-        PlayerPrefs.SetInt("SocialServiceType", (int)SocialServiceType.GooglePlay);
+        PlayerPrefs.SetInt(GameParameter.SocialTypeSaveName, (int)SocialServiceType.GooglePlay);
     }
 
     void AfterLogin(bool result)
