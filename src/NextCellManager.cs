@@ -180,17 +180,17 @@ public class NextCellManager : Singleton<NextCellManager> {
                     continue;
                 }
             } else {
-                bool maxNumberOne = false;
+                bool alreadyUsed = false;
                 // A value already used in an earlier slot is rerolled, keeping the pair distinct.
                 for (int j = 0; j < i;j++) {
                     if (numArr[j] == result) {
                         i--;
-                        maxNumberOne = true;
+                        alreadyUsed = true;
                         break;
                     }
                 }
 
-                if (maxNumberOne)
+                if (alreadyUsed)
                     continue;
             }
             numArr[i] = result;
@@ -310,13 +310,13 @@ public class NextCellManager : Singleton<NextCellManager> {
         }
 
 
-        Quaternion Right = Quaternion.identity;
+        Quaternion targetRotation = Quaternion.identity;
 
         if (isRight) {
-            Right.eulerAngles = new Vector3(RotateCircleBody.transform.rotation.eulerAngles.x, RotateCircleBody.transform.rotation.eulerAngles.y, RotateCircleBody.transform.rotation.eulerAngles.z - gap);
+            targetRotation.eulerAngles = new Vector3(RotateCircleBody.transform.rotation.eulerAngles.x, RotateCircleBody.transform.rotation.eulerAngles.y, RotateCircleBody.transform.rotation.eulerAngles.z - gap);
         }
         else {
-            Right.eulerAngles = new Vector3(RotateCircleBody.transform.rotation.eulerAngles.x, RotateCircleBody.transform.rotation.eulerAngles.y, RotateCircleBody.transform.rotation.eulerAngles.z + gap);
+            targetRotation.eulerAngles = new Vector3(RotateCircleBody.transform.rotation.eulerAngles.x, RotateCircleBody.transform.rotation.eulerAngles.y, RotateCircleBody.transform.rotation.eulerAngles.z + gap);
         }
 
         Quaternion fromQ = RotateCircleBody.transform.rotation;
@@ -325,7 +325,7 @@ public class NextCellManager : Singleton<NextCellManager> {
         // overshoot to the target.
         while (deltaTime < 1f / speed) {
             deltaTime += Time.deltaTime;
-            RotateCircleBody.transform.rotation = Quaternion.Slerp(fromQ, Right, deltaTime * speed);
+            RotateCircleBody.transform.rotation = Quaternion.Slerp(fromQ, targetRotation, deltaTime * speed);
             // The cells follow the body's children crosswise: cell 0 tracks child 1 and cell 1
             // tracks child 0.
             NextCells[0].gameObject.transform.position = RotateCircleBody.transform.GetChild(1).position;
@@ -336,7 +336,7 @@ public class NextCellManager : Singleton<NextCellManager> {
 
     }
 
-    static void mode(ref Vector3 vector, float theta) {
+    static void OffsetAlongAngle(ref Vector3 vector, float theta) {
         vector.x += Mathf.Cos(theta);
         vector.y += Mathf.Sin(theta);
     }
