@@ -212,10 +212,10 @@ public class BossSkillManager : MonoBehaviour
     }
 
     /// <summary>
-    /// param_1 only affects StoneCell; a positive value overrides the random 3 to 7 turn duration,
+    /// stoneTurnDuration only affects StoneCell; a positive value overrides the random 3 to 7 turn duration,
     /// which Random.Range's exclusive upper bound gives.
     /// </summary>
-    public void CreateCell(BossSkillType type, CellBehaviour TargetCell, int param_1 = -1)
+    public void CreateCell(BossSkillType type, CellBehaviour TargetCell, int stoneTurnDuration = -1)
     {
         switch (type)
         {
@@ -242,8 +242,8 @@ public class BossSkillManager : MonoBehaviour
                 stoneCell.TurnDuration = Random.Range(3, 8);
                 StartCoroutine(ShowSkillTitle("PETRIFY!"));
 
-                if (param_1 > 0)
-                    stoneCell.TurnDuration = param_1;
+                if (stoneTurnDuration > 0)
+                    stoneCell.TurnDuration = stoneTurnDuration;
 
                 // Duration must be set before activation so the stone starts with the final value.
                 stoneCell.ActivateCell();
