@@ -220,13 +220,13 @@ public class CellBehaviour : CellData
 
     public override void SetCellData(int data, bool OnlyForDataChanging = false)
     {
-        var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
+        var specialCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
         // An active overlay cell takes one damage instead of the piece changing, unless
         // OnlyForDataChanging is set; then the data is written under it.
-        if (ranodmItemCell != null && ranodmItemCell.IsActivated && OnlyForDataChanging == false)
+        if (specialCell != null && specialCell.IsActivated && OnlyForDataChanging == false)
         {
-            ranodmItemCell.AddDamage(1);
+            specialCell.AddDamage(1);
         }
         else
         {
@@ -252,13 +252,13 @@ public class CellBehaviour : CellData
 
     public override void CellClear(bool OnlyForDestroying = false)
     {
-        var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
+        var specialCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
         // An active special cell absorbs the clear and takes one damage, leaving the piece in
         // place.
-        if (ranodmItemCell != null && ranodmItemCell.IsActivated)
+        if (specialCell != null && specialCell.IsActivated)
         {
-            ranodmItemCell.AddDamage(1);
+            specialCell.AddDamage(1);
             return;
         }
         else
@@ -276,9 +276,9 @@ public class CellBehaviour : CellData
 
     public bool HasSpecialCell()
     {
-        var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
+        var specialCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
-        if (ranodmItemCell != null && ranodmItemCell.IsActivated)
+        if (specialCell != null && specialCell.IsActivated)
         {
             return true;
         }
@@ -288,9 +288,9 @@ public class CellBehaviour : CellData
 
     public bool HasSpecialCell(BossSkillType type)
     {
-        var ranodmItemCell = transform.GetComponentInChildren<BaseSpecialCell>();
+        var specialCell = transform.GetComponentInChildren<BaseSpecialCell>();
 
-        if (ranodmItemCell != null && ranodmItemCell.IsActivated && type == ranodmItemCell.Type)
+        if (specialCell != null && specialCell.IsActivated && type == specialCell.Type)
         {
             return true;
         }
