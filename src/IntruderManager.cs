@@ -243,16 +243,15 @@ public class IntruderManager : Singleton<IntruderManager> {
 
     public PetData GetRandomNextIntruder(int current_pet_id)
     {
-        PetData intruder = null;
         // The grade is 1-based. The maximum index passed grows by one every five levels, so higher
         // grades unlock as the level rises.
-        int temp = RandomChance.Choose(IntruderAppearChanceByLevel, (CurrentLevel / 5 + 2)) + 1;
+        int grade = RandomChance.Choose(IntruderAppearChanceByLevel, (CurrentLevel / 5 + 2)) + 1;
 
         List<PetData> list = new List<PetData>();
         for (int i = 0; i < Singleton<PetDataManager>.Instance.Count; i++)
         {
             PetData data = Singleton<PetDataManager>.Instance.GetPetDataIndex(i);
-            if (data.IsIntruder && data.grade == temp)
+            if (data.IsIntruder && data.grade == grade)
             {
                 list.Add(data);
             }
@@ -261,9 +260,7 @@ public class IntruderManager : Singleton<IntruderManager> {
         // This throws if no intruder pet has the chosen grade, so pet data must cover every grade
         // that can be drawn.
         int value = UnityEngine.Random.Range(0, list.Count);
-        intruder = list[value];
-      
-        return intruder;
+        return list[value];
     }
 
     void OnBossSkillCoolTime()
@@ -536,7 +533,7 @@ public class IntruderManager : Singleton<IntruderManager> {
 
         // Counted before the loop, since the list is cleared only in FinishAttack, and the gold
         // effect depends on the original count.
-        int tempAttackCnt = attackers.Count;
+        int attackerCount = attackers.Count;
 
         if(attackers.Count == 2)
         {
@@ -564,7 +561,7 @@ public class IntruderManager : Singleton<IntruderManager> {
             yield return new WaitForSeconds(0.5f);
         }
 
-        if(tempAttackCnt >= 2)
+        if(attackerCount >= 2)
         {
             CurrentIntruder.GoldRewardParticle.Play();
         }
