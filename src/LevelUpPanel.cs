@@ -47,11 +47,11 @@ public class LevelUpPanel : MonoBehaviour {
         for(int i = 0; i < indexes.Length; i++)
         {
             bool SameSkill = false;
-            int temp = RandomChance.Choose(SkillChance, 0);
+            int skillIndex = RandomChance.Choose(SkillChance, 0);
 
             for (int k = 0; k < i; k++)
             {
-                if (indexes[k] == temp)
+                if (indexes[k] == skillIndex)
                 {
                     SameSkill = true;
                     break;
@@ -65,11 +65,11 @@ public class LevelUpPanel : MonoBehaviour {
             }
             else
             {
-                indexes[i] = temp;
+                indexes[i] = skillIndex;
 
-                items[i].type = (LevelUpSkillType)temp;
-                items[i].explain_id = "UI_LV_SKILL_" + temp;
-                items[i].SkillImage.sprite = SkillImages[temp];
+                items[i].type = (LevelUpSkillType)skillIndex;
+                items[i].explain_id = "UI_LV_SKILL_" + skillIndex;
+                items[i].SkillImage.sprite = SkillImages[skillIndex];
                 items[i].selectButton.SetFocus(false);
                 items[i].clickCallback = OnSelectSkill;
 
