@@ -57,11 +57,7 @@ public class FireBallManager : MonoBehaviour
         fireball.GetComponent<ProjectileScript>().impactNormal = targetPosition.position.normalized;
         
         
-        var distance = 0f;
-        distance = Vector3.Distance(targetPosition.position, spawnPosition.position) / (fireball.transform.forward * speed).magnitude * 100f / 2f;
-        
-        
-        return distance;
+        return Vector3.Distance(targetPosition.position, spawnPosition.position) / (fireball.transform.forward * speed).magnitude * 100f / 2f;
     }
     
     
