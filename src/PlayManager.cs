@@ -287,8 +287,7 @@ public class PlayManager : Singleton<PlayManager>
 
     void LoadSavedGameData()
     {
-        PlayData playData;
-        playData = new PlayData();
+        PlayData playData = new PlayData();
 
         Singleton<GameParameter>.Instance.LoadSavedGame(ref playData);
         Score = playData.SavedScore;
@@ -1116,8 +1115,7 @@ public class PlayManager : Singleton<PlayManager>
         // Nothing is saved once the run is over, so a finished run cannot be resumed.
         if (gameState == GameState.GameOver || IsGameOver)
             return;
-        PlayData playData;
-        playData = new PlayData();
+        PlayData playData = new PlayData();
         playData.SavedScore = Score;
         // The save layout assumes 19 board cells, in the same child order that LoadSavedGameData
         // reads back.
@@ -1403,12 +1401,11 @@ public class PlayManager : Singleton<PlayManager>
     {
         ChangerEffect.transform.position = (Singleton<NextCellManager>.Instance.transform.position);
         ChangerEffect.Play();
-        int except1 = 0;
         int except2 = 0;
 
         // The current values are passed as exclusions so the new piece is different; a missing
         // second cell passes 0.
-        except1 = Singleton<NextCellManager>.Instance.NextCells[0].cellData;
+        int except1 = Singleton<NextCellManager>.Instance.NextCells[0].cellData;
         iTween.RotateAdd(Singleton<NextCellManager>.Instance.NextCells[0].gameObject, new Vector3(0f, 0f, 360f), 1);
         iTween.ScaleTo(Singleton<NextCellManager>.Instance.NextCells[0].gameObject, new Vector3(0.5f,0.5f,0.5f), 0.6f);
         if (Singleton<NextCellManager>.Instance.NextCells[1] != null)
