@@ -399,9 +399,9 @@ public class PlayManager : Singleton<PlayManager>
             CellBehaviour cell = Cells.transform.GetChild(i).GetComponent<CellBehaviour>();
             for (int k = 0; k < Singleton<SpriteData>.Instance.CellCharacters.Length; k++)
             {
-                GameObject tmp = Instantiate(Singleton<SpriteData>.Instance.CellCharacters[k]);
-                tmp.transform.SetParent(cell.character.transform);
-                tmp.transform.localPosition = Vector3.zero;
+                GameObject characterObject = Instantiate(Singleton<SpriteData>.Instance.CellCharacters[k]);
+                characterObject.transform.SetParent(cell.character.transform);
+                characterObject.transform.localPosition = Vector3.zero;
             }
         }
         // Hard mode never resumes a saved run and always starts fresh.
@@ -516,9 +516,9 @@ public class PlayManager : Singleton<PlayManager>
         for(int i = list.Count -1; i > 0; i--)
         {
             if (list[i].cellData == 0) continue;
-            var tmp = effectCellPool.GetObject();
-            tmp.Setting(list[i].transform.position, Color.white);
-            cells.Add(tmp);
+            var effectCell = effectCellPool.GetObject();
+            effectCell.Setting(list[i].transform.position, Color.white);
+            cells.Add(effectCell);
             matchList[i].CellClear(false);
         }
         var target_cell = effectCellPool.GetObject();
@@ -570,9 +570,9 @@ public class PlayManager : Singleton<PlayManager>
         // Index 0 is skipped, so one fewer effect is spawned than there are matched cells.
         for (int i=list.Count-1; i > 0; i--)
         {
-            var tmp = effectCellPool.GetObject();
-            tmp.Setting(list[i].transform.position, target.character.CurrentCharacter.GetComponent<CharacterProperty>().characterColor);
-            cells.Add(tmp);
+            var effectCell = effectCellPool.GetObject();
+            effectCell.Setting(list[i].transform.position, target.character.CurrentCharacter.GetComponent<CharacterProperty>().characterColor);
+            cells.Add(effectCell);
         }
         for (int i = 0; i < cells.Count; i++)
             cells[i].StartEffect();
