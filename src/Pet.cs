@@ -786,8 +786,8 @@ public class Pet : MonoBehaviour
 
     protected virtual void AfterComboEffect(int comboCount)
     {
-        // A raw ID is compared here instead of ComparePetID; pet 1 only ever gets the Joy face.
-        if (petData.petID == 1)
+        // NoviceBoy only ever gets the Joy face.
+        if (ComparePetID(PetType.NoviceBoy))
         {
             ShowEmoticon(EmoticonType.Joy);
         }
