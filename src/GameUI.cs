@@ -318,17 +318,17 @@ public class GameUI : Singleton<GameUI>
         Vector2 ScreenPos = MainCamera.WorldToScreenPoint(position + new Vector3(X_Cor, Y_Cor, 0f));
         var worldPos = UICamera.ScreenToWorldPoint(ScreenPos);
         var gameObject = ObjectPool.current.GetObject(DamageUITextPrefab);
-        var GoldEffectTextItem = gameObject.GetComponent<EffectText>();
+        var DamageEffectTextItem = gameObject.GetComponent<EffectText>();
         // Passing false keeps local values on reparenting. The scale is reset because a pooled
         // object may carry another scale.
-        GoldEffectTextItem.transform.SetParent(pair.PairCanvas.transform, false);
-        GoldEffectTextItem.transform.localScale = Vector3.one;
-        GoldEffectTextItem.transform.position = new Vector3(worldPos.x, worldPos.y, GoldEffectTextItem.transform.position.z);
+        DamageEffectTextItem.transform.SetParent(pair.PairCanvas.transform, false);
+        DamageEffectTextItem.transform.localScale = Vector3.one;
+        DamageEffectTextItem.transform.position = new Vector3(worldPos.x, worldPos.y, DamageEffectTextItem.transform.position.z);
         // Being the last sibling draws the text on top of the other canvas children.
-        GoldEffectTextItem.gameObject.transform.SetAsLastSibling();
+        DamageEffectTextItem.gameObject.transform.SetAsLastSibling();
 
-        GoldEffectTextItem.text = text;
-        GoldEffectTextItem.Show();
+        DamageEffectTextItem.text = text;
+        DamageEffectTextItem.Show();
 
     }
 
