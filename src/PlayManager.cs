@@ -287,8 +287,7 @@ public class PlayManager : Singleton<PlayManager>
 
     void LoadSavedGameData()
     {
-        PlayData playData;
-        playData = new PlayData();
+        PlayData playData = new PlayData();
 
         Singleton<GameParameter>.Instance.LoadSavedGame(ref playData);
         Score = playData.SavedScore;
@@ -400,9 +399,9 @@ public class PlayManager : Singleton<PlayManager>
             CellBehaviour cell = Cells.transform.GetChild(i).GetComponent<CellBehaviour>();
             for (int k = 0; k < Singleton<SpriteData>.Instance.CellCharacters.Length; k++)
             {
-                GameObject tmp = Instantiate(Singleton<SpriteData>.Instance.CellCharacters[k]);
-                tmp.transform.SetParent(cell.character.transform);
-                tmp.transform.localPosition = Vector3.zero;
+                GameObject characterObject = Instantiate(Singleton<SpriteData>.Instance.CellCharacters[k]);
+                characterObject.transform.SetParent(cell.character.transform);
+                characterObject.transform.localPosition = Vector3.zero;
             }
         }
         // Hard mode never resumes a saved run and always starts fresh.
@@ -517,9 +516,9 @@ public class PlayManager : Singleton<PlayManager>
         for(int i = list.Count -1; i > 0; i--)
         {
             if (list[i].cellData == 0) continue;
-            var tmp = effectCellPool.GetObject();
-            tmp.Setting(list[i].transform.position, Color.white);
-            cells.Add(tmp);
+            var effectCell = effectCellPool.GetObject();
+            effectCell.Setting(list[i].transform.position, Color.white);
+            cells.Add(effectCell);
             matchList[i].CellClear(false);
         }
         var target_cell = effectCellPool.GetObject();
@@ -571,9 +570,9 @@ public class PlayManager : Singleton<PlayManager>
         // Index 0 is skipped, so one fewer effect is spawned than there are matched cells.
         for (int i=list.Count-1; i > 0; i--)
         {
-            var tmp = effectCellPool.GetObject();
-            tmp.Setting(list[i].transform.position, target.character.CurrentCharacter.GetComponent<CharacterProperty>().characterColor);
-            cells.Add(tmp);
+            var effectCell = effectCellPool.GetObject();
+            effectCell.Setting(list[i].transform.position, target.character.CurrentCharacter.GetComponent<CharacterProperty>().characterColor);
+            cells.Add(effectCell);
         }
         for (int i = 0; i < cells.Count; i++)
             cells[i].StartEffect();
@@ -1116,8 +1115,7 @@ public class PlayManager : Singleton<PlayManager>
         // Nothing is saved once the run is over, so a finished run cannot be resumed.
         if (gameState == GameState.GameOver || IsGameOver)
             return;
-        PlayData playData;
-        playData = new PlayData();
+        PlayData playData = new PlayData();
         playData.SavedScore = Score;
         // The save layout assumes 19 board cells, in the same child order that LoadSavedGameData
         // reads back.
@@ -1403,12 +1401,11 @@ public class PlayManager : Singleton<PlayManager>
     {
         ChangerEffect.transform.position = (Singleton<NextCellManager>.Instance.transform.position);
         ChangerEffect.Play();
-        int except1 = 0;
         int except2 = 0;
 
         // The current values are passed as exclusions so the new piece is different; a missing
         // second cell passes 0.
-        except1 = Singleton<NextCellManager>.Instance.NextCells[0].cellData;
+        int except1 = Singleton<NextCellManager>.Instance.NextCells[0].cellData;
         iTween.RotateAdd(Singleton<NextCellManager>.Instance.NextCells[0].gameObject, new Vector3(0f, 0f, 360f), 1);
         iTween.ScaleTo(Singleton<NextCellManager>.Instance.NextCells[0].gameObject, new Vector3(0.5f,0.5f,0.5f), 0.6f);
         if (Singleton<NextCellManager>.Instance.NextCells[1] != null)
