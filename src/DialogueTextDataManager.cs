@@ -33,7 +33,7 @@ public class DialogueTextDataManager : Singleton<DialogueTextDataManager>
     public void Reload()
     {
         string path = "GameData/dialogueData";
-        TextAsset text = Resources.Load < TextAsset > (path) as TextAsset;
+        TextAsset text = Resources.Load < TextAsset > (path);
         // Loads the whole table from Resources at Awake. A missing asset throws here.
         jsonData = JSONObject.Parse(text.text);
         // Clearing makes a reload replace the data instead of adding to it.
@@ -57,11 +57,10 @@ public class DialogueTextDataManager : Singleton<DialogueTextDataManager>
 
         while (em.MoveNext())
         {
-            var pair = (KeyValuePair<string, JSONValue>)em.Current;
+            var pair = em.Current;
             var json = pair.Value.Obj;
 
-            int bgm = 0;
-            bgm = (int)json.GetNumber("BGM_ID");
+            int bgm = (int)json.GetNumber("BGM_ID");
 
             // An empty EventID means this is the first row, which opens the first event.
             if (tempData.EventID.Equals(string.Empty))
