@@ -11,9 +11,7 @@ public class HardModeIconClickHandler : MonoBehaviour
     /// </summary>
     public void OnClick()
     {
-        string TextString;
-
-        TextString = Singleton<TextDataManager>.Instance.GetText(this.DesctionTextId);
+        string TextString = Singleton<TextDataManager>.Instance.GetText(this.DesctionTextId);
 
         Singleton<ExplainPanel>.Instance.ShowTextWithImage(sprite , TextString , false);
     }
