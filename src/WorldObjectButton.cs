@@ -13,10 +13,8 @@ public class WorldObjectButton : MonoBehaviour
     {
         if (OnClick!=null)
         {
-            int i = 0;
-            i= 0;
         // Clicks stay disabled after the first unless UseAlwayClickable re-enables them.
-        if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(i) && EnableClick) {
+        if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(0) && EnableClick) {
 			EnableClick = false;
             OnClick.Invoke();
 			if (UseAlwayClickable)
