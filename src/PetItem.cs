@@ -176,10 +176,9 @@ public class PetItem : MonoBehaviour {
 					SocialServiceManager.ReportAchievement (Achievements.PET_MANIA);
 				}
 
-				string t = "purchasePet";
-				Dictionary<string, object> d = new Dictionary<string, object> ();
-				d.Add ("purchased_pet", data.petID);
-				Analytics.CustomEvent (t, d);
+				Dictionary<string, object> eventData = new Dictionary<string, object> ();
+				eventData.Add ("purchased_pet", data.petID);
+				Analytics.CustomEvent ("purchasePet", eventData);
 				// OnPurchased must be assigned; Invoke on a null delegate throws.
 				OnPurchased.Invoke ();
 
