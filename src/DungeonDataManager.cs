@@ -51,10 +51,10 @@ public class DungeonDataManager : Singleton<DungeonDataManager>
     {
         for (int i = 0; i < BuildingItemGrid.transform.childCount; i++)
         {
-            var dungeonCell = BuildingItemGrid.transform.GetChild(i).GetComponent<BuildingItem>();
-            if (dungeonCell.id == building)
+            var buildingItem = BuildingItemGrid.transform.GetChild(i).GetComponent<BuildingItem>();
+            if (buildingItem.id == building)
             {
-                return dungeonCell;
+                return buildingItem;
             }
         }
         return null;
