@@ -66,7 +66,7 @@ public class DungeonDataManager : Singleton<DungeonDataManager>
         // flag.
         Singleton<GameParameter>.Instance.playerData.BuildData |= 1 << id;
 
-        if (Singleton<GameParameter>.Instance.playerData.IsBuilt(0) && Social.localUser.authenticated)
+        if (Singleton<GameParameter>.Instance.playerData.IsBuilt((int)Buildings.Entrance) && Social.localUser.authenticated)
         {
             SocialServiceManager.ReportAchievement(Achievements.WELCOME_TO_THE_DUNGEON);
         }
@@ -113,12 +113,12 @@ public class DungeonDataManager : Singleton<DungeonDataManager>
     void OnEndEvent()
     {
 
-        if (Singleton<GameParameter>.Instance.playerData.IsBuilt(0))
+        if (Singleton<GameParameter>.Instance.playerData.IsBuilt((int)Buildings.Entrance))
         {
             Singleton<LobbyManager>.Instance.CheckAttendance();
         }
  
-        if (LastBuildingID == 9)
+        if (LastBuildingID == (int)Buildings.BossRoom)
         {
             // 신석기 펫 나오게
             Singleton<GameParameter>.Instance.playerData.SetPetUsable(38);

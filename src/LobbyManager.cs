@@ -34,7 +34,7 @@ public class LobbyManager : Singleton<LobbyManager>
 
         // Invoked rather than called, so UIController's Start, which closes every pair, runs
         // before the attendance panel opens.
-        if (Singleton<GameParameter>.Instance.playerData.IsBuilt(0))
+        if (Singleton<GameParameter>.Instance.playerData.IsBuilt((int)Buildings.Entrance))
         {
             Invoke("CheckAttendance", 0f);
         }
