@@ -52,7 +52,7 @@ public class PetAcquisitionPanel : Singleton<PetAcquisitionPanel> {
 		}
 
 		// The rating prompt is skipped for pet 19, and when no pet data is set.
-		if(petData != null && petData.petID != 19){
+		if(petData != null && petData.petID != (int)PetType.SlimeBaby){
 			if(!GameParameter.Instance.UserDoRating && !GameParameter.Instance.LatingUsShown){
 				RatingUsPanel.Instance.Show ();
 			}
