@@ -186,22 +186,22 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
     /// </summary>
     private IEnumerator IERunScriptCode(string text, System.Action<string> OnScriptEnd)
     {
-        bool tap = true;
-        int degree = 100;
-        int current_degree = 0;
-        Stack<string> scriptQueue = new Stack<string>();
+        bool tagFound = true;
+        int maxPasses = 100;
+        int passCount = 0;
+        Stack<string> scriptStack = new Stack<string>();
 
-        // tap stays true while a pass found any tag. The loop ends after a pass that finds none, or
+        // tagFound stays true while a pass found any tag. The loop ends after a pass that finds none, or
         // after 100 passes.
-        while (tap && (current_degree < degree))
+        while (tagFound && (passCount < maxPasses))
         {
-            tap = false;
+            tagFound = false;
             if (text.Contains("[clear]"))
             {
                 Background.color = Color.black * 0f;
                 CurrentDialogBox.gameObject.SetActive(false);
                 text = text.Replace("[clear]", string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             #region Utility
@@ -238,7 +238,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 // Without its closing ';' the argument runs to the end of the text, and is removed
                 // with the tag.
                 text = text.Replace("[disableobject]" + targetID + (startIndex + targetID.Length < text.Length ? ";" : string.Empty), string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[enableobject]"))
@@ -270,7 +270,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 }
 
                 text = text.Replace("[enableobject]" + targetID + (startIndex + targetID.Length < text.Length ? ";" : string.Empty), string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[addparam]"))
@@ -294,7 +294,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 GameEventManager.Instance.AddParameter(paramID);
 
                 text = text.Replace("[addparam]" + paramID + (startIndex + paramID.Length < text.Length ? ";" : string.Empty), string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[getpet]"))
@@ -334,7 +334,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 }
 
                 text = text.Replace("[getpet]" + petID + (startIndex + petID.Length < text.Length ? ";" : string.Empty), string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[setpet]"))
@@ -368,7 +368,7 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
                 }
 
                 text = text.Replace("[setpet]" + petID + (startIndex + petID.Length < text.Length ? ";" : string.Empty), string.Empty);
-                tap = true;
+                tagFound = true;
             }
             #endregion
 
@@ -376,29 +376,29 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
             {
                 // Deferred commands go on a stack, so they run in reverse order of discovery. In
                 // the order of checks below, game start runs before wait.
-                scriptQueue.Push("[wait]");
+                scriptStack.Push("[wait]");
 
                 text = text.Replace("[wait]", string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[normalgamestart]"))
             {
-                scriptQueue.Push("[normalgamestart]");
+                scriptStack.Push("[normalgamestart]");
 
                 text = text.Replace("[normalgamestart]", string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
             if (text.Contains("[tutorialstart]"))
             {
-                scriptQueue.Push("[tutorialstart]");
+                scriptStack.Push("[tutorialstart]");
 
                 text = text.Replace("[tutorialstart]", string.Empty);
-                tap = true;
+                tagFound = true;
             }
 
-            current_degree++;
+            passCount++;
         }
 
         // The first line is stored with its tags removed, so later redraws from dialogLines do not
@@ -408,9 +408,9 @@ public class DialogueManager : Singleton<DialogueManager>, IPointerClickHandler
             dialogLines[currentLineIndex] = text;
         }
 
-        while (scriptQueue.Count > 0)
+        while (scriptStack.Count > 0)
         {
-            string script = scriptQueue.Pop();
+            string script = scriptStack.Pop();
 
             if (script == "[wait]")
             {
