@@ -177,11 +177,11 @@ public class GameEventManager : Singleton<GameEventManager>
 
             if (text.Contains("[disableobject]"))
             {
-                int index1 = text.IndexOf("[disableobject]");
+                int startIndex = text.IndexOf("[disableobject]");
                 // 15 is the length of "[disableobject]".
-                index1 += 15;
+                startIndex += 15;
                 string obj_name = string.Empty;
-                for(int k=index1; k<text.Length ; k++)
+                for(int k=startIndex; k<text.Length ; k++)
                 {
                     if (text[k] == ';')
                         break;
@@ -189,28 +189,28 @@ public class GameEventManager : Singleton<GameEventManager>
                     obj_name += text[k];
                 }
 
-                GameObject t = GameObject.Find(obj_name);
+                GameObject target = GameObject.Find(obj_name);
 
-                if(t != null)
+                if(target != null)
                 {
-                    t.SetActive(false);
+                    target.SetActive(false);
                     // Kept so [enableobject] can find it again, since a disabled object is not
                     // found by GameObject.Find.
-                    HandledObjects.Add(t);
+                    HandledObjects.Add(target);
                 }
                
                 // Removes every copy of this exact command, so the same object is not handled
                 // twice.
-                text = text.Replace("[disableobject]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
+                text = text.Replace("[disableobject]" + obj_name + (startIndex + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[enableobject]"))
             {
-                int index1 = text.IndexOf("[enableobject]");
-                index1 += "[enableobject]".Length;
+                int startIndex = text.IndexOf("[enableobject]");
+                startIndex += "[enableobject]".Length;
                 string obj_name = string.Empty;
-                for (int k = index1; k < text.Length; k++)
+                for (int k = startIndex; k < text.Length; k++)
                 {
                     if (text[k] == ';')
                         break;
@@ -218,22 +218,22 @@ public class GameEventManager : Singleton<GameEventManager>
                     obj_name += text[k];
                 }
 
-                foreach (GameObject t in HandledObjects)
+                foreach (GameObject obj in HandledObjects)
                 {
-                    if (t.name == obj_name)
-                        t.SetActive(true);
+                    if (obj.name == obj_name)
+                        obj.SetActive(true);
                 }
                
-                text = text.Replace("[enableobject]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
+                text = text.Replace("[enableobject]" + obj_name + (startIndex + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[addparam]"))
             {
-                int index1 = text.IndexOf("[addparam]");
-                index1 += "[addparam]".Length;
+                int startIndex = text.IndexOf("[addparam]");
+                startIndex += "[addparam]".Length;
                 string obj_name = string.Empty;
-                for (int k = index1; k < text.Length; k++)
+                for (int k = startIndex; k < text.Length; k++)
                 {
                     if (text[k] == ';')
                         break;
@@ -246,19 +246,19 @@ public class GameEventManager : Singleton<GameEventManager>
                 // script is still running.
                 Singleton<GameEventManager>.Instance.AddParameter(obj_name);
 
-                text = text.Replace("[addparam]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
+                text = text.Replace("[addparam]" + obj_name + (startIndex + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[getpet]"))
             {
-                int index1 = text.IndexOf("[getpet]");
-                index1 += "[getpet]".Length;
+                int startIndex = text.IndexOf("[getpet]");
+                startIndex += "[getpet]".Length;
                 string obj_name = string.Empty;
 
                 int petID = -1;
 
-                for (int k = index1; k < text.Length; k++)
+                for (int k = startIndex; k < text.Length; k++)
                 {
                     if (text[k] == ';')
                         break;
@@ -281,19 +281,19 @@ public class GameEventManager : Singleton<GameEventManager>
                     Singleton<PetAcquisitionPanel>.Instance.Show();
                 }
 
-                text = text.Replace("[getpet]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
+                text = text.Replace("[getpet]" + obj_name + (startIndex + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
             if (text.Contains("[setpet]"))
             {
-                int index1 = text.IndexOf("[setpet]");
-                index1 += "[setpet]".Length;
+                int startIndex = text.IndexOf("[setpet]");
+                startIndex += "[setpet]".Length;
                 string obj_name = string.Empty;
 
                 int petID = -1;
 
-                for (int k = index1; k < text.Length; k++)
+                for (int k = startIndex; k < text.Length; k++)
                 {
                     if (text[k] == ';')
                         break;
@@ -309,7 +309,7 @@ public class GameEventManager : Singleton<GameEventManager>
                     Singleton<PetManagePanel>.Instance.OnSelectPet(newPetData);
                 }
 
-                text = text.Replace("[setpet]" + obj_name + (index1 + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
+                text = text.Replace("[setpet]" + obj_name + (startIndex + obj_name.Length < text.Length ? ";" : string.Empty), string.Empty);
                 ScriptRun = true;
             }
 
