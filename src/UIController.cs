@@ -38,12 +38,12 @@ public class UIController : Singleton<UIController>
         // Dictionary.Add throw. The first Default pair becomes the main UI.
         UI_CanvasCameraPair[] pairs = FindObjectsOfType<UI_CanvasCameraPair>();
 
-        foreach (var t in pairs)
+        foreach (var pair in pairs)
         {
-            uiPairs.Add(t.PairKey, t);
-            if (t.Default && defaultUI == null)
+            uiPairs.Add(pair.PairKey, pair);
+            if (pair.Default && defaultUI == null)
             {
-                defaultUI = t;
+                defaultUI = pair;
             }
         }
 	}
@@ -54,11 +54,11 @@ public class UIController : Singleton<UIController>
 	protected override void Start()
 	{
         base.Start();
-        foreach (var t in uiPairs)
+        foreach (var entry in uiPairs)
         {
-            if (!t.Value.Default)
+            if (!entry.Value.Default)
             {
-                t.Value.Close();
+                entry.Value.Close();
             }
 
         }
