@@ -59,23 +59,23 @@ public class BuildingPanel : Singleton<BuildingPanel>
 
         if (filterOn)
         {
-            foreach (BuildingItem i in items)
+            foreach (BuildingItem item in items)
             {
-                if (DungeonDataManager.Instance.IsPurchased((int)i.id) == true)
+                if (DungeonDataManager.Instance.IsPurchased((int)item.id) == true)
                 {
-                    i.gameObject.SetActive(false);
+                    item.gameObject.SetActive(false);
                 }
                 else
                 {
-                    i.gameObject.SetActive(true);
+                    item.gameObject.SetActive(true);
                 }
             }
         }
         else
         {
-            foreach (BuildingItem i in items)
+            foreach (BuildingItem item in items)
             {
-                i.gameObject.SetActive(true);
+                item.gameObject.SetActive(true);
             }
         }
     }
