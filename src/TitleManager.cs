@@ -125,7 +125,7 @@ public class TitleManager : MonoBehaviour
 
         StartCoroutine(TwinkleText(TouchToStartText, 0.3f));
 
-        DragonEye.color = DragonEye.color = Color.white;
+        DragonEye.color = Color.white;
 
         // From here a tap starts the scene change and no longer skips the intro.
         ReadyToStart = true;
@@ -147,7 +147,7 @@ public class TitleManager : MonoBehaviour
             // hand below.
             StopAllCoroutines();
 
-            DragonEye.color = DragonEye.color = Color.white;
+            DragonEye.color = Color.white;
 
             TouchToStartText.gameObject.SetActive(true);
 
@@ -173,7 +173,7 @@ public class TitleManager : MonoBehaviour
     /// </summary>
     IEnumerator IEToLobby()
     {
-        DragonEye.color = DragonEye.color = Color.white;
+        DragonEye.color = Color.white;
 
         ScreenPanel.gameObject.SetActive(true);
         TouchToStartText.gameObject.SetActive(true);
